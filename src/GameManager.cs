@@ -5,7 +5,6 @@ using Cydalor.Core;
 using Cydalor.Core.Analytics;
 using Cydalor.Core.Ads;
 using Cydalor.Core.Event;
-using Cydalor.Core.InAppPurchases;
 using Cydalor.Core.UI;
 using DarkTonic.MasterAudio;
 using UnityEngine;
@@ -102,6 +101,8 @@ public class GameManager : CoreBehaviour
 
         this.RandomizeTheme(); /// Force a randomized theme
         this.Invoke("ShowPlayButton", 1.5f); /// Show the play button ui after 1.5s.
+        StartCoroutine(CheckForTrialPurchase());
+        StartCoroutine(CheckForBackgroundMusic());
     }
 
     private void ShowPlayButton()
@@ -979,6 +980,7 @@ public class GameManager : CoreBehaviour
 
         Inventory.CrystalsMultiplier = 1;
         this.highJumpUsed = false;
+        this.multiplierUsed = this.headStartUsed = false;
         // Moving back by the whole distance travelled brings the distance to 0 through
         // OnPlayerMoved.
         StartCoroutine(this.Reset(-this.distanceTravelled, reason, speed));
@@ -989,7 +991,7 @@ public class GameManager : CoreBehaviour
     public void ContinueGame(ContinueSource source)
     {
     	PlayerController.Main.EnableInput();
-        if (source == ContinueSource.Purchased)
+        if (source == ContinueSource.Paid)
         {
             this.numContinuesPurchasedThisGame++;
         }

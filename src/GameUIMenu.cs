@@ -3,7 +3,6 @@ using Cydalor.Core.UI;
 using Cydalor.Core.Ads;
 using Cydalor.Core.Event;
 using Cydalor.Core.Analytics;
-using Cydalor.Core.Platform;
 using DarkTonic.MasterAudio;
 
 /// <summary>

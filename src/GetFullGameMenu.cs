@@ -1,7 +1,6 @@
 using UnityEngine;
 using DarkTonic.MasterAudio;
 using Cydalor.Core.Analytics;
-using Cydalor.Core.Platform;
 using Cydalor.Core.UI;
 
 /// <summary>

@@ -3,7 +3,6 @@ using DarkTonic.MasterAudio;
 using Cydalor.Core.Analytics;
 using Cydalor.Core.UI;
 using Cydalor.Core.Ads;
-using Cydalor.Core.Platform;
 
 /// <summary>
 /// Reward screen for passing a distance goal, followed by an optional rating prompt and then game

@@ -134,7 +134,7 @@ public class PagedScrollArea : Cydalor.Core.CoreBehaviour
     /// The index is clamped to the valid range, then mapped to a scroll fraction. With 5 items,
     /// index 2 gives 2/4 = 0.5. With one item, the fraction is always 0.
     /// </summary>
-    public void ScrollToItem(int index, float speed)
+    public void ScrollToItem(int index, float speed = 1f)
     {
         if (index < 0)
         {

@@ -91,7 +91,7 @@ public class PauseMenu : UIMenu
 		{
 			// On success the pause menu closes and play resumes; a failed purchase shows a
 			// configured title and message, falling back to "Purchase Failed" for both.
-			SingletonMonoBehaviour<PurchaseManager>.Main.Purchase(componentInChildren.purchaseID, delegate(PurchaseItem item)
+			SingletonBehaviour<PurchaseManager>.Main.Purchase(componentInChildren.purchaseID, delegate(PurchaseItem item)
 			{
 				this.Close();
 			}, delegate(PurchaseItem item)

@@ -181,6 +181,10 @@ public class Player : MonoBehaviour {
     }
   }
 
+  private void OnDestroy() {
+    onDespawnedDelegate(this);
+  }
+
   public void SpawnPogo(GameObject pogoPrefab) {
     GameObject pogoGO = pogoSpawnPoint.Spawn(pogoPrefab);
     pogoStick = pogoGO.GetComponent<Pogo>();
@@ -274,6 +278,8 @@ public class Player : MonoBehaviour {
 
     if (tilted) {
       tilted = false;
+    } else {
+      ApplyConstantTiltAcceleration();
     }
   }
 

@@ -48,8 +48,10 @@ public class PlayerControllerButtons : PlayerController {
       disableInputBecauseOfUI = true;
     }
 
+    bool pointerHeld = false;
     if (!disableInputBecauseOfUI && IsInputEnabled()) {
       if (Input.GetMouseButton(0) || Input.touchCount > 0) {
+        pointerHeld = true;
         float mousePositionX = Input.mousePosition.x;
         float pressureMultiplier = 1;
 
@@ -80,7 +82,7 @@ public class PlayerControllerButtons : PlayerController {
         IncreaseSpeed(1f);
     } else if (IsInputEnabled() && Input.GetKey(KeyCode.LeftArrow)) {
         DecreaseSpeed(1f);
-    } else {
+    } else if (!pointerHeld) {
       // Slow down if we're speeding up or down
       if (tiltVelocity < 0f) {
         float changeAmount = tiltDeceleration * Time.deltaTime;

@@ -34,11 +34,11 @@ public class TestAd : MonoBehaviour {
 	}
 
 	public void LoadScene() {
-		SceneManager.LoadScene("AdTester");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("AdTester");
 	}
 
 	public void BackToMain() {
-		SceneManager.LoadScene("Main");
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Main");
 	}
 		
 

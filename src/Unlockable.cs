@@ -144,7 +144,7 @@ public class UnlockablePowerup : IUnlockable
 		// An unknown or missing type leaves PowerupType at the enum default.
 		string type = cfg.Get<string>("Type");
 		if (type == "Headstart") {
-			this.PowerupType = global::PowerupType.Headstart;
+			this.PowerupType = global::PowerupType.HeadStart;
 		} else if (type == "Highjump") {
 			this.PowerupType = global::PowerupType.HighJump;
 		} else if (type == "Multiplier") {

@@ -237,7 +237,7 @@ namespace Cydalor.Core.Ads
 		/// <param name="preloadComplete">Preload complete.</param>
 		/// <param name="preloadFailed">Preload failed.</param>
 		/// <param name="requestParams">Request parameters.</param>
-		public void PreloadAd(AdType adType, AdPreloadCompletedDelegate preloadComplete, AdPreloadFailedDelegate preloadFailed, Dictionary<string, object> requestParams)
+		public void PreloadAd(AdType adType, AdPreloadCompletedDelegate preloadComplete, AdPreloadFailedDelegate preloadFailed, Dictionary<string, object> requestParams = null)
 		{
 			PreloadAd(adType.ToString(), preloadComplete, preloadFailed, requestParams);
 		}

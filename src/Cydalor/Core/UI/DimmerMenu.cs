@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cydalor.Core.Inventory;
 using Cydalor.Core;
 
 namespace Cydalor.Core.UI

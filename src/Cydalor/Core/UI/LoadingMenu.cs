@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cydalor.Core.Inventory;
 
 namespace Cydalor.Core.UI
 {

@@ -65,7 +65,7 @@ namespace Cydalor.Core.UI
         /// </summary>
         public void ShowMessage(string titleTextStr, string messageTextStr, 
                                 string button1TextStr, string button2TextStr, 
-                                Action button1Callback, Action button2Callback)
+                                Action button1Callback, Action button2Callback = null)
         {
             // The menu is shown before its texts are filled. The callbacks are replaced at the
             // end, so a click during this call would still run the previous dialog's actions.

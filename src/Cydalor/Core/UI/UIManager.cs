@@ -139,7 +139,7 @@ namespace Cydalor.Core.UI
         /// The menu is activated first so its hide animation can run, then deactivated in the
         /// completion handler when disableOnHide is set.
         /// </summary>
-        public void HideMenu(Type menuType, Action completeCallback, object arguments)
+        public void HideMenu(Type menuType, Action completeCallback, object arguments = null)
         {
             var menu = GetMenuOfType(menuType);
             if (menu == null)

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Cydalor.Core.Utility;
-using Cydalor.Core.Audio;
 
 namespace Cydalor.Core.UI
 {

@@ -1,0 +1,8 @@
+/// <summary>
+/// Where an accessory is worn on the player.
+/// </summary>
+public enum AccessorySlot {
+    Hat,
+    Eyeware,
+    Backpack
+}

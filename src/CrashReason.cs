@@ -1,0 +1,7 @@
+public enum CrashReason {
+    FallDownHole,
+    CollideWithObstacle,
+    ObstacleExplosion,
+    TrialEnded,
+    ForcedCrash
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// The player's vertical direction of travel.
+/// </summary>
+public enum Direction {
+    Up,
+    Down
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a button as buying the product purchaseID.
+/// </summary>
+public class StoreItem : MonoBehaviour
+{
+    public string purchaseID;
+}

@@ -1,0 +1,5 @@
+public enum PowerupType {
+    Multiplier,
+    HighJump,
+    HeadStart
+}
