@@ -52,7 +52,7 @@ public static class Commands
                 return Hold(args[0] == "left", seconds);
             case "press":
                 KeyCode key;
-                if (args.Length != 1 || !Enum.TryParse(args[0], true, out key))
+                if (args.Length != 1 || !Enum.TryParse(args[0], true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
                 {
                     break;
                 }
@@ -91,13 +91,6 @@ public static class Commands
                 }
                 Frame();
                 return "Answered the alert with " + rest + ".";
-            case "dbg":
-                Player pl = Player.Main;
-                if (pl == null) return "no player";
-                RaycastHit dh; string under = Physics.Raycast(pl.transform.position + Vector3.up * 0.5f, Vector3.down, out dh) ? dh.collider.name + "@" + dh.point + " parent " + dh.collider.transform.parent.name : "nothing";
-                var pc = PlayerController.Main; var fl = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-                under += " tv " + pc.GetType().GetField("tiltVelocity", fl).GetValue(pc) + " dis " + pc.GetType().GetField("disableInputBecauseOfUI", fl).GetValue(pc) + " tc " + Input.touchCount + " acc " + ((PlayerControllerButtons)pc).tiltAcceleration;
-                return "under " + under + " pos " + pl.transform.position + " vel " + pl.GetVelocity() + " tilt " + pl.GetTilt() + " blend " + pl.GetTiltBlend() + " ctl " + PlayerController.Main.IsInputEnabled() + " player " + (PlayerController.Main.GetPlayer() != null) + " ts " + Time.timeScale + " cam " + Camera.main.transform.position;
             case "show":
                 return Show();
             case "quit":
@@ -276,6 +269,11 @@ public static class Commands
             if (mesh.gameObject.activeInHierarchy && mesh.color.a > 0f && !string.IsNullOrEmpty(mesh.text))
             {
                 string name = mesh.name == "Label" ? mesh.transform.parent.name : mesh.name;
+                StoreItemTile tile = mesh.GetComponentInParent<StoreItemTile>();
+                if (tile != null && tile.unlockable != null)
+                {
+                    name = tile.unlockable.Name + " " + name;
+                }
                 text.Append("\n  " + name + ": " + Quote(mesh.text));
             }
         }

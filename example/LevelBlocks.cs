@@ -6,7 +6,7 @@ using static Build;
 /// <summary>
 /// Level block prefabs, registered for each theme under "Prefabs/LevelBlocks/&lt;Theme&gt;/&lt;Name&gt;",
 /// and the level groups of the main and background panners. A block's ground runs from y 0 to 2;
-/// it carries a checkpoint near its start.
+/// it carries a checkpoint near its start, with a run-up before any hole or obstacle.
 /// </summary>
 public static class LevelBlocks
 {
@@ -16,9 +16,9 @@ public static class LevelBlocks
         { "Brains", b => { Start(b, 10f); Prefabs.BrainSpawn(b, 3f); Prefabs.BrainSpawn(b, 6f); Prefabs.BrainSpawn(b, 9f); } },
         { "BigBrain", b => { Start(b, 10f); Prefabs.BrainSpawn(b, 5f, true); } },
         { "Crystals", b => { Start(b, 10f); Prefabs.CrystalSpawn(b, 5f); } },
-        { "Hole", b => { Start(b, 4f); Ground(b, 10f, 14f); Prefabs.BrainSpawn(b, 12f); } },
-        { "WideHole", b => { Start(b, 3f); Ground(b, 15f, 20f); } },
-        { "Crate", b => { Start(b, 12f); Prefabs.Obstacle("Crate", b, 7f, 1.5f, 2f); } },
+        { "Hole", b => { Start(b, 8f); Ground(b, 13f, 16f); Prefabs.BrainSpawn(b, 14f); } },
+        { "WideHole", b => { Start(b, 10f); Ground(b, 18f, 24f); } },
+        { "Crate", b => { Start(b, 16f); Prefabs.Obstacle("Crate", b, 11f, 1.5f, 2f); } },
         { "Melons", b => { Start(b, 12f); for (int i = 0; i < 4; i++) { Prefabs.Melon(b, 3f + 2.5f * i); } } },
         { "Chair", b => { Start(b, 10f); Prefabs.Chair(b, 4f); } },
         { "Bomb", b => { Start(b, 10f); Prefabs.Bomb(b, 6f); } },

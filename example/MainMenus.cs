@@ -15,7 +15,6 @@ public static class MainMenus
     {
         Transform ui = Add<UIManager>("UI", null, 0f, 1000f).transform;
 
-        Message(ui);
         Text("Loading", Menu<LoadingMenu>(ui, true).transform, "Loading...");
         Sprite("Dim", Menu<DimmerMenu>(ui).transform, "Dimmer");
         Sprite("Dim", Menu<FullDimmerMenu>(ui).transform, "Dimmer");
@@ -46,6 +45,9 @@ public static class MainMenus
         ItemStore<StoreAccessoriesMenu>(ui, Prefabs.StoreTile, true);
         ItemStore<StorePowerUpsMenu>(ui, Prefabs.StoreTilePowerup, false);
         Brains(ui);
+        // Last, so it updates after the menus under it: their Escape sees the message still open
+        // and leaves it to the message.
+        Message(ui);
     }
 
     static T Menu<T>(Transform ui, bool startsVisible = false) where T : UIMenu
@@ -93,14 +95,18 @@ public static class MainMenus
     }
 
     /// <summary>
-    /// The services panel, opened from the play screen, with the leaderboard and achievements.
+    /// The services panel, toggled from the play screen, with the leaderboard and achievements. Its
+    /// Toggle shows and hides it in place, so it stays active and its panel comes and goes.
     /// </summary>
     static void PlaygameServices(Transform ui, Setting setting)
     {
         PlaygameServicesMenu menu = Menu<PlaygameServicesMenu>(ui);
+        menu.disableOnHide = false;
         Button(menu, "Toggle", setting.transform, "Play services");
-        Button(setting, "ShowLeaderboard", menu.transform, "Leaderboard");
-        Button(setting, "ShowAchievements", menu.transform, "Achievements");
+        GameObject panel = Obj("Panel", menu.transform);
+        States(panel, "MenuShow", true, "MenuHide", false);
+        Button(setting, "ShowLeaderboard", panel.transform, "Leaderboard");
+        Button(setting, "ShowAchievements", panel.transform, "Achievements");
     }
 
     static void GameUI(Transform ui)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using static Build;
 
@@ -17,6 +16,12 @@ public static class Prefabs
     public const string BlockRoot = "Prefabs/LevelBlocks/";
     public const string HeadstartPath = BlockRoot + "Headstart";
     public static readonly string[] Themes = { "Base", "Night" };
+
+    /// <summary>
+    /// The layer of triggers only the player sets off (brains, crystals, the bomb's fuse): the
+    /// player's own rays skip it and the world's bodies do not touch it.
+    /// </summary>
+    const string PlayerOnly = "PlayerIgnoreCollision";
 
     public static void Register()
     {
@@ -65,6 +70,7 @@ public static class Prefabs
         bigBrain = Brain("BigBrain", true);
 
         crystal = Host.NewPrefab("Crystal");
+        Layer(crystal, PlayerOnly);
         crystal.AddComponent<LevelCollectibleCristals>();
         crystal.AddComponent<MeshRenderer>();
         Box(crystal, 1f, 6f, 0f, 3f, true);
@@ -73,6 +79,7 @@ public static class Prefabs
         ball.AddComponent<MeshRenderer>();
         Box(ball, 0.3f, 0.3f, 0f, 0f);
         tennisBall = Body(ball, false);
+        ball.AddComponent<AddSmallExplosionForce>();
     }
 
     /// <summary>
@@ -81,6 +88,7 @@ public static class Prefabs
     static GameObject Brain(string name, bool big)
     {
         GameObject go = Host.NewPrefab(name);
+        Layer(go, PlayerOnly);
         CollectibleItem item = go.AddComponent<CollectibleItem>();
         item.isBigBrain = big;
         item.particleEffect = brainPop;
@@ -93,13 +101,12 @@ public static class Prefabs
 
     static void Unlockables()
     {
-        Config[] players = AppConfig.Get<Config[]>("Unlockables.Players", new Config[0]);
         foreach (Config pogo in AppConfig.Get<Config[]>("Unlockables.Pogos", new Config[0]))
         {
             string prefabName = pogo.Get<string>("Prefab");
             Host.RegisterResource("Prefabs/Unlockables/Pogos/" + prefabName, Pogo(prefabName));
         }
-        foreach (Config player in players)
+        foreach (Config player in AppConfig.Get<Config[]>("Unlockables.Players", new Config[0]))
         {
             string id = player.Get<string>("Id");
             string prefabName = player.Get<string>("Prefab");
@@ -120,8 +127,9 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// The player's root is the pogo's foot; the body parts sit above it on the PlayerCollidable
-    /// layer as kinematic bodies that turn into a ragdoll on a crash.
+    /// The player's root is the pogo's foot; the body parts sit a metre and more above it (clear of
+    /// melons and buttons when landing beside them) on the PlayerCollidable layer, as kinematic
+    /// bodies that turn into a ragdoll on a crash.
     /// </summary>
     static GameObject Player(string name)
     {
@@ -133,8 +141,8 @@ public static class Prefabs
         player.tiltAccelerationCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.25f, 0f), new Keyframe(1f, 0.05f));
         player.groundSensorOffset = new Vector3(0f, 0.5f, 0f);
 
-        player.torso = Part("Torso", root.transform, 0f, 2.2f, 0.8f, 1.2f);
-        Rigidbody head = Part("Head", root.transform, 0f, 3.2f, 0.8f, 0.8f);
+        player.torso = Part("Torso", root.transform, 0f, 2.4f, 0.8f, 1.2f);
+        Rigidbody head = Part("Head", root.transform, 0f, 3.4f, 0.8f, 0.8f);
         HingeJoint neck = head.gameObject.AddComponent<HingeJoint>();
         neck.connectedBody = player.torso;
         head.gameObject.AddComponent<CrashSettingsHingeJoint>().BreakForce = 50f;
@@ -148,13 +156,13 @@ public static class Prefabs
         player.hatSpawnPoint = SpawnPoint<AccessorySpawnPoint>("HatSpawn", head.transform, 0f, 0.5f);
         player.eyewareSpawnPoint = SpawnPoint<AccessorySpawnPoint>("EyewareSpawn", head.transform, 0.3f, 0f);
 
-        player.leftHand = Part("LeftHand", root.transform, -0.3f, 1.8f, 0.3f, 0.3f);
-        player.rightHand = Part("RightHand", root.transform, 0.3f, 1.8f, 0.3f, 0.3f);
-        player.leftFoot = Part("LeftFoot", root.transform, -0.3f, 0.9f, 0.3f, 0.3f);
-        player.rightFoot = Part("RightFoot", root.transform, 0.3f, 0.9f, 0.3f, 0.3f);
-        player.ass = Part("Ass", root.transform, 0f, 1.4f, 0.6f, 0.4f);
+        player.leftHand = Part("LeftHand", root.transform, -0.2f, 2f, 0.2f, 0.2f);
+        player.rightHand = Part("RightHand", root.transform, 0.2f, 2f, 0.2f, 0.2f);
+        player.leftFoot = Part("LeftFoot", root.transform, -0.15f, 1.2f, 0.2f, 0.2f);
+        player.rightFoot = Part("RightFoot", root.transform, 0.15f, 1.2f, 0.2f, 0.2f);
+        player.ass = Part("Ass", root.transform, 0f, 1.6f, 0.5f, 0.3f);
         player.pogoSpawnPoint = SpawnPoint<SpawnPoint>("PogoSpawn", root.transform, 0f, 0f);
-        player.backpackSpawnPoint = SpawnPoint<AccessorySpawnPoint>("BackpackSpawn", root.transform, -0.5f, 2.2f);
+        player.backpackSpawnPoint = SpawnPoint<AccessorySpawnPoint>("BackpackSpawn", root.transform, -0.5f, 2.4f);
         player.backpackSpawnPoint.isBackPack = true;
         return root;
     }
@@ -205,7 +213,6 @@ public static class Prefabs
         Pogo pogo = root.AddComponent<Pogo>();
         GameObject body = Obj("PogoBody", root.transform, 0f, 0.9f);
         Sprite("Sprite", body.transform, name);
-        Box(body, 0.2f, 1.8f, 0f, 0f);
         pogo.pogoBody = Body(body).gameObject;
         return root;
     }
@@ -262,9 +269,11 @@ public static class Prefabs
     public static void Bomb(Transform block, float x)
     {
         GameObject go = Obj("Bomb", block, x, 2f);
+        Layer(go, PlayerOnly);
         Sprite("Sprite", go.transform, "Bomb");
         go.AddComponent<MeshRenderer>();
-        Box(go, 1f, 1.5f, 0.5f, 0.75f, true);
+        // The fuse is a trigger reaching well above the bomb: only a high jump clears it.
+        Box(go, 1f, 4f, 0.5f, 2f, true);
         LevelBomb bomb = go.AddComponent<LevelBomb>();
         bomb.explosionSound = Clip("Explosion1");
         bomb.explosionEffect = explosion.gameObject;
@@ -276,7 +285,7 @@ public static class Prefabs
         Sprite("Sprite", go.transform, "Chair");
         go.AddComponent<MeshRenderer>();
         go.AddComponent<Animation>();
-        Box(go, 2f, 1f, 1f, 0.5f);
+        Box(go, 3f, 1f, 1.5f, 0.5f);
         go.AddComponent<LevelChair>().schirSound = Clip("ChairSqueak");
     }
 

@@ -27,18 +27,24 @@ public static partial class Scenes
     {
         // The project's layer collision matrix: the player's own parts never hit each other.
         int collidable = LayerMask.NameToLayer("PlayerCollidable");
-        int ignoring = LayerMask.NameToLayer("PlayerIgnoreCollision");
         Physics.IgnoreLayerCollision(collidable, collidable);
-        Physics.IgnoreLayerCollision(collidable, ignoring);
-        Physics.IgnoreLayerCollision(ignoring, ignoring);
 
         Host.RegisterScene("Boot", BootScene);
         Host.RegisterScene("Main", MainScene);
         Host.RegisterScene("AdTester", AdTesterScene);
     }
 
-    static void BootScene()
+    /// <summary>
+    /// The SceneManager object with the app's singletons, kept across loads. Boot holds it; a scene
+    /// started on its own (as from the editor) gets it too, so its flow can send the app to Boot.
+    /// There is only ever one.
+    /// </summary>
+    static void Services()
     {
+        if (SceneManager.Main != null)
+        {
+            return;
+        }
         GameObject services = new GameObject("SceneManager");
         services.AddComponent<SceneManager>();
         services.AddComponent<AdManager>();
@@ -47,7 +53,11 @@ public static partial class Scenes
         services.AddComponent<SocialGameServices>();
         services.AddComponent<PurchaseManager>();
         UnityEngine.Object.DontDestroyOnLoad(services);
+    }
 
+    static void BootScene()
+    {
+        Services();
         Add<BootFlow>("BootFlow");
 
         SplashScreenManager splashes = Add<SplashScreenManager>("SplashScreenManager");
@@ -61,6 +71,7 @@ public static partial class Scenes
 
     static void MainScene()
     {
+        Services();
         Camera camera = Add<Camera>("Main Camera");
         camera.gameObject.tag = "MainCamera";
         camera.orthographic = true;
@@ -116,7 +127,9 @@ public static partial class Scenes
 
     static void AdTesterScene()
     {
+        Services();
         Add<AppFlow>("AppFlow");
+        DropdownChanged.Clear();
 
         TestAd testAd = Add<TestAd>("TestAd");
         Text log = Add<Text>("Log", testAd.transform, 0f, 4f);

@@ -115,11 +115,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Behaviours activated during the phase wait for the next frame's.</summary>
         static void RunPhase(string message)
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
+            foreach (MonoBehaviour mb in behaviours.FindAll(b => b.started && b.mEnabled && !b.destroyed && b.gameObject.Live))
             {
-                if (mb.started && mb.mEnabled && !mb.destroyed && mb.gameObject.Live) Call(mb, message, null, false);
+                if (mb.mEnabled && !mb.destroyed && mb.gameObject.Live) Call(mb, message, null, false);
             }
         }
 

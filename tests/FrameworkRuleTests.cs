@@ -1,0 +1,200 @@
+using System.Collections.Generic;
+using System.IO;
+using Cydalor.Core;
+using Cydalor.Core.Async;
+using Cydalor.Core.Event;
+using Cydalor.Core.Utility;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The framework's rules, called directly: services, per-object data, events, config, saved player
+/// values, action queue, tweens and the math helpers.
+/// </summary>
+public class FrameworkRuleTests
+{
+    public class ProbeService : Service<ProbeService>
+    {
+    }
+
+    class Ping
+    {
+        public int Value;
+    }
+
+    [Fact]
+    public void Services_UnknownOrDuplicateThrowsDeactivateUnregistersAndDestroys()
+    {
+        Game.Fresh();
+        CoreContext context = CoreContext.Instance;
+        ApplicationException missing = Assert.Throws<ApplicationException>(() => context.GetService<ProbeService>());
+        Assert.StartsWith("Services.ServiceNotRegistered", missing.Message);
+
+        ProbeService first = ProbeService.Create();
+        first.Activate();
+        Assert.Same(first, context.GetService<ProbeService>());
+        ApplicationException twice = Assert.Throws<ApplicationException>(() => ProbeService.Create().Activate());
+        Assert.StartsWith("Services.ServiceAlreadyRegistered", twice.Message);
+
+        first.Deactivate();
+        Assert.Throws<ApplicationException>(() => context.GetService<ProbeService>());
+        Host.Step(0f);
+        Assert.True(first == null);
+
+        // A service torn down without Deactivate gives its slot to the next one.
+        ProbeService second = ProbeService.Create();
+        second.Activate();
+        Object.Destroy(second.gameObject);
+        Host.Step(0f);
+        ProbeService third = ProbeService.Create();
+        third.Activate();
+        Assert.Same(third, context.GetService<ProbeService>());
+        third.Deactivate();
+    }
+
+    [Fact]
+    public void ObjectData_SharedByTheObjectsBehavioursAndDroppedWithTheLastOne()
+    {
+        Game.Fresh();
+        GameObject go = new GameObject("Holder");
+        CoreBehaviour first = go.AddComponent<CoreBehaviour>();
+        CoreBehaviour second = go.AddComponent<CoreBehaviour>();
+        EventDispatcher dispatcher = first.GetEventDispatcher();
+        Assert.Same(dispatcher, second.GetEventDispatcher());
+        Assert.NotSame(dispatcher, new GameObject("Other").AddComponent<CoreBehaviour>().GetEventDispatcher());
+
+        Object.Destroy(first);
+        Host.Step(0f);
+        Assert.Same(dispatcher, second.GetEventDispatcher());
+        Object.Destroy(second);
+        Host.Step(0f);
+        Assert.NotSame(dispatcher, go.AddComponent<CoreBehaviour>().GetEventDispatcher());
+    }
+
+    [Fact]
+    public void EventDispatcher_DeliversByTypeInOrderAndHandlesChangesDuringDelivery()
+    {
+        EventDispatcher dispatcher = new EventDispatcher();
+        List<string> heard = new List<string>();
+        EventHandle<Ping> late = null;
+        EventHandle<Ping> first = dispatcher.Subscribe<Ping>(p => heard.Add("first " + p.Value));
+        dispatcher.Subscribe<Ping>(p =>
+        {
+            heard.Add("second " + p.Value);
+            late = late ?? dispatcher.Subscribe<Ping>(q => heard.Add("late " + q.Value));
+        });
+        dispatcher.Subscribe<string>(s => heard.Add("text " + s));
+
+        dispatcher.DispatchEvent(new Ping() { Value = 1 });
+        dispatcher.Unsubscribe(first);
+        dispatcher.Unsubscribe<Ping>(null);
+        dispatcher.DispatchEvent(new Ping() { Value = 2 });
+        dispatcher.DispatchEvent("hi");
+        Assert.Equal(new[] { "first 1", "second 1", "second 2", "late 2", "text hi" }, heard);
+    }
+
+    [Fact]
+    public void Config_DottedKeysNestedObjectsArraysAndDefaults()
+    {
+        Config config = new Config(JObject.Parse("{ \"A\": { \"B\": { \"C\": 3 }, \"N\": null, \"List\": [ { \"Id\": \"x\" }, { \"Id\": \"y\" } ], \"Names\": [\"p\", \"q\"] }, \"Flag\": true }"));
+        Assert.Equal(3, config.Get<int>("A.B.C"));
+        Assert.Equal(3f, config.Get<Config>("A.B").Get<float>("C"));
+        Assert.Equal("y", config.Get<Config[]>("A.List")[1].Get<string>("Id"));
+        Assert.Equal(new[] { "p", "q" }, config.Get<string[]>("A.Names"));
+        Assert.True(config.Get<bool>("Flag"));
+        Assert.Equal(7, config.Get("A.Missing", 7));
+        Assert.Equal("d", config.Get("A.N", "d"));
+        Assert.Equal(5, config.Get("Flag.Deeper", 5));
+        Assert.Null(config.Get<Config[]>("A.Nothing", null));
+    }
+
+    [Fact]
+    public void PlayerConfig_SavedToThePlayersFileAndReadBackOnLoad()
+    {
+        Game.Fresh();
+        string file = Path.Combine(Game.DataPath, "PlayerConfig.json");
+        int loads = 0;
+        System.Action counted = () => loads++;
+        PlayerConfig.LoadComplete += counted;
+        PlayerConfig.Set("Score", 42);
+        PlayerConfig.Set("Name", "Hubo");
+        PlayerConfig.Unset("Name");
+        Assert.Contains("\"Score\": 42", File.ReadAllText(file));
+
+        Host.PersistentDataPath = Path.Combine(Game.DataPath, "other");
+        Directory.CreateDirectory(Host.PersistentDataPath);
+        PlayerConfig.Load();
+        Assert.Equal(0, PlayerConfig.Get("Score", 0));
+        Host.PersistentDataPath = Game.DataPath;
+        PlayerConfig.Load();
+        PlayerConfig.LoadComplete -= counted;
+        Assert.Equal(42, PlayerConfig.Get<int>("Score"));
+        Assert.Equal("none", PlayerConfig.Get("Name", "none"));
+        Assert.Equal(2, loads);
+    }
+
+    [Fact]
+    public void ActionQueue_RunsInOrderOnFlushAndWorkQueuedByAnActionWaitsForTheNext()
+    {
+        IActionQueue queue = new Cydalor.Core.Async.ActionQueue();
+        List<int> ran = new List<int>();
+        queue.QueueAction(() => ran.Add(1));
+        queue.QueueAction(() => { ran.Add(2); queue.QueueAction(() => ran.Add(3)); });
+        Assert.Empty(ran);
+        queue.Flush();
+        Assert.Equal(new[] { 1, 2 }, ran);
+        queue.Flush();
+        queue.Flush();
+        Assert.Equal(new[] { 1, 2, 3 }, ran);
+    }
+
+    [Fact]
+    public void Tween_RunsOnUnscaledTimeWhilePausedAndCancelStopsIt()
+    {
+        Game.Fresh();
+        Time.timeScale = 0f;
+        GameObject moved = new GameObject("Moved");
+        GameObject cancelled = new GameObject("Cancelled");
+        Tween tween = new Tween() { Duration = 0.5f, MovePosition = true, LocalPosition = new Vector3(4f, 0f, 0f) };
+        List<string> done = new List<string>();
+        tween.Play(moved).OnComplete(() => done.Add("moved"));
+        TweenHandle handle = tween.Copy().Play(cancelled);
+        handle.OnComplete(() => done.Add("cancelled"));
+
+        Host.Step(0.25f);
+        Assert.InRange(moved.transform.localPosition.x, 2.9f, 3.1f);
+        handle.Cancel();
+        Host.Step(0.3f);
+        Host.Step(0.01f);
+        Assert.Equal(4f, moved.transform.localPosition.x);
+        Assert.Equal(new[] { "moved" }, done);
+        Assert.True(cancelled.transform.localPosition.x < 4f);
+        Time.timeScale = 1f;
+    }
+
+    [Theory]
+    [InlineData(EaseType.QuadraticOut, 0.5f, 17.5f)]
+    [InlineData(EaseType.QuadraticInOut, 0.25f, 11.25f)]
+    [InlineData(EaseType.QuadraticInOut, 0.75f, 18.75f)]
+    [InlineData(EaseType.QuadraticOut, -1f, 10f)]
+    [InlineData(EaseType.QuadraticInOut, 3f, 20f)]
+    public void Easing_QuadraticCurvesOverClampedTime(EaseType ease, float time, float expected)
+    {
+        Assert.Equal(expected, Easing.Ease(10f, 20f, 1f, time, ease), 4);
+        Assert.Equal(20f, Easing.Ease(10f, 20f, 0f, time, ease));
+    }
+
+    [Theory]
+    [InlineData(10f, 8, -22.5f, 1, 0, 10f)]
+    [InlineData(350f, 8, -22.5f, 1, 0, 10f)]
+    [InlineData(100f, 4, 0f, 1, 1, 35f)]
+    [InlineData(100f, 4, 0f, -1, 2, 35f)]
+    [InlineData(-90f, 4, 0f, 1, 3, 45f)]
+    public void MathUtils_WedgeIndexAndDeviationFromItsCentre(float angle, int wedges, float offset, int direction, int index, float deviation)
+    {
+        float actual;
+        Assert.Equal(index, MathUtils.GetAngleWedgeIndex(angle, wedges, offset, direction, out actual));
+        Assert.Equal(deviation, actual, 3);
+    }
+}

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using Cydalor.Core;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game's own rules, called directly: powerup stock, player levels, the goal ladder, the
+/// inventory, when a view ad is due and how muting adds up.
+/// </summary>
+public class GameRuleTests
+{
+    [Fact]
+    public void PowerupService_StockPerTypeKeptInTheSavedValues()
+    {
+        Game.Fresh();
+        PowerupService service = PowerupService.Create();
+        service.AddPowerups(PowerupType.HighJump, 3);
+        service.RemovePowerups(PowerupType.HighJump, 1);
+        service.AddPowerups(PowerupType.HeadStart, 1);
+        Assert.Equal(2, service.GetPowerupQuantity(PowerupType.HighJump));
+        Assert.Equal(0, service.GetPowerupQuantity(PowerupType.Multiplier));
+        PlayerConfig.Load();
+        Assert.Equal(2, service.GetPowerupQuantity(PowerupType.HighJump));
+        Assert.Equal(1, service.GetPowerupQuantity(PowerupType.HeadStart));
+    }
+
+    [Fact]
+    public void PlayerLevels_BrainsPastTheRequirementCarryOverAndEventsFollow()
+    {
+        Game.Fresh(Game.Values("PlayerLevel-Brains", 20));
+        UnlockablesService.Create().Activate();
+        PlayerLevelService levels = PlayerLevelService.Create();
+        List<string> heard = new List<string>();
+        Cydalor.Core.Event.EventDispatcher events = CoreContext.Instance.GetEventDispatcher();
+        var leveled = events.Subscribe<LeveledUpEvent>(e => heard.Add("level " + e.NewLevel));
+        var counted = events.Subscribe<BrainsLevelIncremented>(e => heard.Add("brains " + e.Delta + " " + e.Total));
+        events.DispatchEvent(new CollectedBrainsEvent() { Amount = 4 });
+        events.DispatchEvent(new CollectedBrainsEvent() { Amount = 3 });
+        events.Unsubscribe(leveled);
+        events.Unsubscribe(counted);
+        Assert.Equal(new[] { "brains 4 24", "level 1", "brains 3 2" }, heard);
+        Assert.Equal(2, levels.GetCurrentBrainsAmount());
+        Assert.Equal(50, levels.GetNextLevelRequirements().BrainsRequired);
+        PlayerReward reward = levels.GetRewardForCurrentLevel();
+        Assert.Equal(PlayerReward.RewardType.Powerup, reward.type);
+        Assert.Equal(2, reward.amount);
+        Assert.IsType<UnlockablePowerup>(reward.unlockable);
+
+        levels.IncrementLevel();
+        levels.IncrementLevel();
+        Assert.Equal(PlayerReward.RewardType.Brains, levels.GetRewardForCurrentLevel().type);
+        Assert.Equal(150, levels.GetRewardForCurrentLevel().amount);
+        for (int i = 0; i < 10; i++)
+        {
+            levels.IncrementLevel();
+        }
+        Assert.Equal(250, levels.GetNextLevelRequirements().BrainsRequired);
+        Assert.Equal(2, levels.GetCurrentBrainsAmount());
+    }
+
+    [Fact]
+    public void PlayerLevels_ItemRewardWithNothingLeftToUnlockGivesBrains()
+    {
+        Game.Fresh(Game.Values("PlayerLevel", 2));
+        UnlockablesService unlockables = UnlockablesService.Create();
+        unlockables.Activate();
+        PlayerLevelService levels = PlayerLevelService.Create();
+        Assert.Equal(PlayerReward.RewardType.Item, levels.GetRewardForCurrentLevel().type);
+        foreach (UnlockableType type in new[] { UnlockableType.Player, UnlockableType.Pogo, UnlockableType.Accessory })
+        {
+            foreach (IUnlockable item in unlockables.GetUnlockables(type))
+            {
+                unlockables.Unlock(item);
+            }
+        }
+        PlayerReward reward = levels.GetRewardForCurrentLevel();
+        Assert.Equal(PlayerReward.RewardType.Brains, reward.type);
+        Assert.Equal(100, reward.amount);
+    }
+
+    [Fact]
+    public void GoalLadder_EachGoalAddsItsStepAndIsReachedOnlyAboveIt()
+    {
+        Game.Fresh();
+        GoalManager goals = new GoalManager();
+        Assert.False(goals.HasPassedAnyGoals());
+        Assert.Null(goals.GetLastGoal());
+        Assert.False(goals.DidReachNewGoal(25f));
+        Assert.True(goals.DidReachNewGoal(25.5f));
+        Assert.Equal(25f, goals.GetCurrentGoal().targetScore);
+        Assert.Equal(5, goals.GetCurrentGoal().reward);
+
+        goals.AdvanceToNextGoal();
+        goals.AdvanceToNextGoal();
+        Assert.True(goals.HasPassedAnyGoals());
+        Assert.Equal(50f, goals.GetLastGoal().targetScore);
+        Assert.Equal(10, goals.GetLastGoal().reward);
+        Assert.Equal(75f, new GoalManager().GetCurrentGoal().targetScore);
+        Assert.Equal(15, goals.GetCurrentGoal().reward);
+        Assert.False(goals.DidReachNewGoal(75f));
+    }
+
+    [Fact]
+    public void Inventory_CrystalsSeededOnceLivesResetEachRunChangesNotified()
+    {
+        Game.Fresh();
+        int notified = 0;
+        Inventory.CrystalsChangedDelegate count = () => notified++;
+        Inventory.Initialize();
+        Inventory.Crystals = 40;
+        Inventory.Lives = 1;
+        Inventory.onCrystalsChangedDelegate += count;
+        Inventory.Crystals = 40;
+        Inventory.Crystals = 45;
+        Inventory.Initialize();
+        Inventory.onCrystalsChangedDelegate -= count;
+        Assert.Equal(45, Inventory.Crystals);
+        Assert.Equal(5, Inventory.Lives);
+        Assert.Equal(1, notified);
+        Assert.Equal(45, PlayerConfig.Get<int>("Crystals"));
+    }
+
+    [Theory]
+    [InlineData(10, 0f, false)]
+    [InlineData(10, 150f, true)]
+    [InlineData(200, 0f, true)]
+    public void ViewAd_DueAfterTheDistanceOrTheTimeSinceTheLastAd(int secondsSinceAd, float distance, bool expected)
+    {
+        Game.ToPlayScreen();
+        int now = (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+        PlayerConfig.Set("LastAdTime", now - secondsSinceAd);
+        GameManager.Main.distanceTravelled = distance;
+        Assert.Equal(expected, GameManager.Main.ShouldShowAd());
+    }
+
+    [Fact]
+    public void Mute_AudioReturnsWhenEveryMuteIsUndoneUnlessThePlayerMutedIt()
+    {
+        Game.ToPlayScreen();
+        GameManager game = GameManager.Main;
+        PlayServices.Device.IsMusicActive = true;
+        Game.Do("wait 1.1");
+        Assert.True(game.IsMuted());
+        game.Mute();
+        PlayServices.Device.IsMusicActive = false;
+        Game.Do("wait 1.1");
+        Assert.True(MasterAudio.MixerMuted);
+        game.Unmute();
+        Assert.False(game.IsMuted());
+        Assert.False(MasterAudio.MixerMuted);
+
+        game.Mute();
+        PlayerConfig.Set("AudioMutedByPlayer", 1);
+        game.Unmute();
+        Assert.True(game.IsMuted());
+    }
+}
