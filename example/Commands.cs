@@ -153,12 +153,21 @@ public static class Commands
         return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().Where(item => item.gameObject.activeInHierarchy);
     }
 
+    /// <summary>
+    /// The toggle buttons of Setting swap the method they send on down; their name follows it.
+    /// </summary>
+    static string Name(tk2dUIItem item)
+    {
+        string down = item.SendMessageOnDownMethodName;
+        return string.IsNullOrEmpty(down) ? item.name : item.name.Substring(0, item.name.IndexOf('.') + 1) + down;
+    }
+
     static string Click(string name)
     {
-        List<tk2dUIItem> matches = ActiveButtons().Where(item => item.name == name).ToList();
+        List<tk2dUIItem> matches = ActiveButtons().Where(item => Name(item) == name).ToList();
         if (matches.Count == 0)
         {
-            return "No active button named " + name + ". Active buttons: " + string.Join(", ", ActiveButtons().Where(item => item.enabled).Select(item => item.name).Distinct().OrderBy(n => n)) + ".";
+            return "No active button named " + name + ". Active buttons: " + string.Join(", ", ActiveButtons().Where(item => item.enabled).Select(Name).Distinct().OrderBy(n => n)) + ".";
         }
         tk2dUIItem button = matches.FirstOrDefault(item => item.enabled);
         if (button == null)
@@ -167,14 +176,6 @@ public static class Commands
         }
         button.SimulateClick();
         Frame();
-        // The toggle buttons of Setting swap the method they send on down: keep their names in step.
-        foreach (tk2dUIItem item in ActiveButtons())
-        {
-            if (!string.IsNullOrEmpty(item.SendMessageOnDownMethodName) && item.name.Contains("."))
-            {
-                item.name = item.name.Substring(0, item.name.IndexOf('.') + 1) + item.SendMessageOnDownMethodName;
-            }
-        }
         return "Clicked " + name + ".";
     }
 
@@ -210,11 +211,8 @@ public static class Commands
             return "No dropdown named " + name + ".";
         }
         dropdown.value = index;
-        Action changed;
-        if (Scenes.DropdownChanged.TryGetValue(dropdown, out changed))
-        {
-            changed();
-        }
+        // The dropdown's onValueChanged wiring.
+        dropdown.GetComponentInParent<TestAd>().ChangeAdType();
         Frame();
         return "Selected " + index + " in " + name + ".";
     }
@@ -277,7 +275,7 @@ public static class Commands
                 text.Append("\n  " + name + ": " + Quote(mesh.text));
             }
         }
-        List<string> enabled = buttons.Where(b => b.enabled && b.gameObject.activeInHierarchy).Select(b => b.name).ToList();
+        List<string> enabled = buttons.Where(b => b.enabled && b.gameObject.activeInHierarchy).Select(Name).ToList();
         if (enabled.Count > 0)
         {
             text.Append("\n  Buttons: " + string.Join(", ", enabled));

@@ -54,7 +54,6 @@ public static class LevelBlocks
     /// </summary>
     static void Start(Transform block, float width)
     {
-        block.GetComponent<LevelBlock>().width = width;
         Ground(block, 0f, width);
         Add<Checkpoint>("Checkpoint", block, 1f, 2f);
     }
@@ -64,20 +63,20 @@ public static class LevelBlocks
         GameObject ground = Obj("Ground", block, from, 0f);
         ground.tag = "Ground";
         Box(ground, to - from, 2f, (to - from) / 2f, 1f);
-        block.GetComponent<LevelBlock>().width = Mathf.Max(block.GetComponent<LevelBlock>().width, to);
+        block.GetComponent<LevelBlock>().width = to;
     }
 
     public static List<LevelGroup> MainGroups()
     {
-        return List(
+        return new List<LevelGroup>() {
             Group("Start", 0f, "Flat", "Brains"),
             Group("Easy", 40f, "Flat", "Brains", "BigBrain", "Crystals", "Hole", "Melons", "Chair", "Crate"),
-            Group("Hard", 150f, "Brains", "BigBrain", "Hole", "WideHole", "Melons", "Crate", "Bomb", "Tennis", "Crane", "Glove"));
+            Group("Hard", 150f, "Brains", "BigBrain", "Hole", "WideHole", "Melons", "Crate", "Bomb", "Tennis", "Crane", "Glove") };
     }
 
     public static List<LevelGroup> BackgroundGroups()
     {
-        return List(Group(null, 0f, "Background"));
+        return new List<LevelGroup>() { Group(null, 0f, "Background") };
     }
 
     static LevelGroup Group(string key, float distance, params string[] names)

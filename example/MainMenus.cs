@@ -1,4 +1,3 @@
-using System.Reflection;
 using Cydalor.Core.UI;
 using UnityEngine;
 using static Build;
@@ -126,20 +125,12 @@ public static class MainMenus
         menu.scoreBar = bar;
     }
 
-    /// <summary>
-    /// One button per powerup the bar offers: each public method PowerUpMenu declares (Use...).
-    /// </summary>
     static void PowerUps(Transform ui)
     {
         PowerUpMenu menu = Menu<PowerUpMenu>(ui);
-        foreach (MethodInfo method in typeof(PowerUpMenu).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
-        {
-            ParameterInfo[] parameters = method.GetParameters();
-            if (parameters.Length == 0 || (parameters.Length == 1 && parameters[0].ParameterType == typeof(tk2dUIItem)))
-            {
-                Button(menu, method.Name, menu.transform, method.Name);
-            }
-        }
+        Button(menu, "UseMultiplier", menu.transform, "Multiplier");
+        Button(menu, "UseHighJump", menu.transform, "High jump");
+        Button(menu, "UseHeadStart", menu.transform, "Head start");
     }
 
     static void Pause(Transform ui)

@@ -112,16 +112,14 @@ public static class Prefabs
             string prefabName = player.Get<string>("Prefab");
             string folder = "Prefabs/Unlockables/Players/" + id + "/";
             Host.RegisterResource(folder + prefabName, Player(prefabName));
-            foreach (Config accessory in AppConfig.Get<Config[]>("Unlockables.Accessories", new Config[0]))
+            foreach (Config config in AppConfig.Get<Config[]>("Unlockables.Accessories", new Config[0]))
             {
-                string accessoryPrefab = accessory.Get<string>("Prefab");
-                if (accessoryPrefab == null)
+                UnlockableAccessory accessory = new UnlockableAccessory(config);
+                if (accessory.PrefabName != null)
                 {
-                    continue;
+                    string path = accessory.Slot == AccessorySlot.Eyeware ? "Googles" : accessory.Slot == AccessorySlot.Backpack ? "BackPacks" : "Hats";
+                    Host.RegisterResource(folder + "Accessories/" + path + "/" + accessory.PrefabName, Accessory(accessory.PrefabName, accessory.Slot));
                 }
-                string slot = accessory.Get<string>("Slot", "Hat");
-                string path = slot == "Goggles" ? "Googles" : slot == "Backpack" ? "BackPacks" : "Hats";
-                Host.RegisterResource(folder + "Accessories/" + path + "/" + accessoryPrefab, Accessory(accessoryPrefab, slot));
             }
         }
     }
@@ -217,12 +215,12 @@ public static class Prefabs
         return root;
     }
 
-    static GameObject Accessory(string name, string slot)
+    static GameObject Accessory(string name, AccessorySlot slot)
     {
         GameObject root = Host.NewPrefab(name);
         Layer(root, "PlayerIgnoreCollision");
-        root.AddComponent<Accessory>().slot = slot == "Goggles" ? AccessorySlot.Eyeware : slot == "Backpack" ? AccessorySlot.Backpack : AccessorySlot.Hat;
-        if (slot == "Backpack")
+        root.AddComponent<Accessory>().slot = slot;
+        if (slot == AccessorySlot.Backpack)
         {
             root.AddComponent<BackPack>();
         }
@@ -232,17 +230,14 @@ public static class Prefabs
 
     // ---- level pieces used by LevelBlocks ----
 
-    public static CollectibleItemSpawnPoint BrainSpawn(Transform block, float x, bool big = false)
+    public static void BrainSpawn(Transform block, float x, bool big = false)
     {
-        CollectibleItemSpawnPoint point = Add<CollectibleItemSpawnPoint>("BrainSpawn", block, x, 2f);
-        point.prefab = big ? bigBrain : brain;
-        return point;
+        Add<CollectibleItemSpawnPoint>("BrainSpawn", block, x, 2f).prefab = big ? bigBrain : brain;
     }
 
     public static void CrystalSpawn(Transform block, float x)
     {
-        CrystalSpawnPoint point = SpawnPoint<CrystalSpawnPoint>("CrystalSpawn", block, x, 2f);
-        point.prefab = crystal;
+        SpawnPoint<CrystalSpawnPoint>("CrystalSpawn", block, x, 2f).prefab = crystal;
     }
 
     public static GameObstacle Obstacle(string name, Transform block, float x, float width, float height)

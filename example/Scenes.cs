@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Cydalor.Core.Ads;
 using Cydalor.Core.Analytics;
@@ -11,13 +10,8 @@ using static Build;
 /// <summary>
 /// The "Boot", "Main" and "AdTester" scenes, built in code as their scene files would hold them.
 /// </summary>
-public static partial class Scenes
+public static class Scenes
 {
-    /// <summary>
-    /// What a dropdown does when its value changes (its onValueChanged wiring).
-    /// </summary>
-    public static readonly Dictionary<Dropdown, Action> DropdownChanged = new Dictionary<Dropdown, Action>();
-
     /// <summary>
     /// Half the width of the camera's view: 1280x720 at an orthographic size of 10.
     /// </summary>
@@ -129,7 +123,6 @@ public static partial class Scenes
     {
         Services();
         Add<AppFlow>("AppFlow");
-        DropdownChanged.Clear();
 
         TestAd testAd = Add<TestAd>("TestAd");
         Text log = Add<Text>("Log", testAd.transform, 0f, 4f);
@@ -137,7 +130,6 @@ public static partial class Scenes
         types.value = 1;
         Set(testAd, "logTxt", log);
         Set(testAd, "typeDrop", types);
-        DropdownChanged[types] = testAd.ChangeAdType;
 
         Button(testAd, "PreloadInterstitial", testAd.transform, "Preload");
         Button(testAd, "TestInterstitial", testAd.transform, "Show");

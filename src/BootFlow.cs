@@ -24,8 +24,7 @@ public class BootFlow : AppFlow
         PowerupService.Create().Activate();
         PlayerLevelService.Create().Activate();
 
-        // AdManager routes every ad type to "AdMob"; either provider is skipped when its
-        // Ads.Providers.<key>.Enabled config is false.
+        // AdManager routes every ad type to "AdMob".
         AdManager.Main.RegisterAdProvider(new AdMobAdProvider(), "AdMob");
         AdManager.Main.RegisterAdProvider(new UnityAdProvider(), "UnityAd");
         AdManager.Main.Init(() => Logger.Log("Ads initialized"), () => Logger.Log("Ads failed to initialize"));

@@ -6,12 +6,10 @@ using UnityEngine;
 /// </summary>
 public class DragProcessor : InputProcessor<DragListener, DragEvent> {
     private const string TARGET_ON_DOWN_KEY = "drag.targetOnDown";
-    private const string DOWN_POSITION_KEY = "drag.downPosition";
 
     protected override void ProcessPoint(DragListener listener, InputPoint point) {
         if (point.ClickedDown(InputKey.Any)) {
             point.SetValue(TARGET_ON_DOWN_KEY, point.GetTopTarget());
-            point.SetValue(DOWN_POSITION_KEY, point.normalizedPosition);
         } else if (point.IsInputDown(InputKey.Any) && point.previousPositions.Count > 0) {
             // The newest previous position is last frame's.
             Vector2 delta = point.normalizedPosition - point.previousPositions[0].normalizedPosition;
@@ -21,7 +19,6 @@ public class DragProcessor : InputProcessor<DragListener, DragEvent> {
 
             DragEvent evt = new DragEvent();
             evt.delta = delta;
-            evt.totalDelta = point.normalizedPosition - point.GetValue<Vector2>(DOWN_POSITION_KEY);
             evt.buttons = point.inputState;
             Dispatch(evt, point.GetValue<GameObject>(TARGET_ON_DOWN_KEY));
         }

@@ -21,11 +21,10 @@ public class DownEvent : InputEvent {
 }
 
 /// <summary>
-/// delta is this frame's move and totalDelta the move since the press, in normalised units.
+/// delta is this frame's move, in normalised units.
 /// </summary>
 public class DragEvent : InputEvent {
     public Vector2 delta;
-    public Vector2 totalDelta;
     public InputKey buttons;
 }
 

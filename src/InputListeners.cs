@@ -7,9 +7,6 @@ public abstract class InputListener<TEvent> {
     public Action<TEvent> callback;
 }
 
-/// <summary>
-/// A tolerance, maximum or minimum of zero turns that check off.
-/// </summary>
 public class TapListener : InputListener<TapEvent> {
     public float moveTolerance;
     public float maxTapDuration;

@@ -44,7 +44,7 @@ public abstract class InputProcessor<TListener, TEvent> : IInputProcessor
     }
 
     public void ProcessInput(InputState state) {
-        // The gesture state is shared by all listeners, so no single listener is processed for.
+        // Processed once for all listeners, so no listener is passed.
         Process(null, state);
     }
 

@@ -63,7 +63,7 @@ public class PlayerLevelService : Service<PlayerLevelService>
 	}
 
 	private Config GetLevelConfig(int level) {
-		Config[] levels = AppConfig.Get<Config[]>("PlayerLevels", null);
+		Config[] levels = AppConfig.Get<Config[]>("PlayerLevels");
 		return levels[Math.Min(level, levels.Length - 1)];
 	}
 

@@ -8,14 +8,9 @@ using UnityEngine;
 public class Pogo : MonoBehaviour {
     public GameObject pogoBody;
     public float forceMultiplier = 1f;
-    /// <summary>
-    /// Seconds from touching down to launching again.
-    /// </summary>
-    public float compressionDuration = 0.15f;
-    /// <summary>
-    /// How far the rider sinks at the deepest point of the spring.
-    /// </summary>
-    public float compressionDepth = 0.1f;
+    // Seconds from touching down to launching again, and how deep the rider sinks meanwhile.
+    private const float kCompressionDuration = 0.15f;
+    private const float kCompressionDepth = 0.1f;
 
     private Rigidbody[] riderBodies;
     private float compressionTime;
@@ -32,9 +27,9 @@ public class Pogo : MonoBehaviour {
     /// </summary>
     public bool DoPogoBounce() {
         compressionTime += Time.deltaTime;
-        float t = Mathf.Clamp01(compressionTime / compressionDuration);
+        float t = Mathf.Clamp01(compressionTime / kCompressionDuration);
         if (t < 1f) {
-            SetSink(Mathf.Sin(t * Mathf.PI) * compressionDepth);
+            SetSink(Mathf.Sin(t * Mathf.PI) * kCompressionDepth);
             return true;
         }
 

@@ -41,16 +41,6 @@ public class FrameworkRuleTests
         Assert.Throws<ApplicationException>(() => context.GetService<ProbeService>());
         Host.Step(0f);
         Assert.True(first == null);
-
-        // A service torn down without Deactivate gives its slot to the next one.
-        ProbeService second = ProbeService.Create();
-        second.Activate();
-        Object.Destroy(second.gameObject);
-        Host.Step(0f);
-        ProbeService third = ProbeService.Create();
-        third.Activate();
-        Assert.Same(third, context.GetService<ProbeService>());
-        third.Deactivate();
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Cydalor.Core;
 using Cydalor.Core.UI;
 using UnityEngine;
 using Xunit;
@@ -47,6 +48,10 @@ public static class Game
         }
         Host.Step(0f);
         Host.Reset();
+        // The boot's services, as a fresh process has none.
+        CoreContext.Instance.UnregisterService<UnlockablesService>();
+        CoreContext.Instance.UnregisterService<PowerupService>();
+        CoreContext.Instance.UnregisterService<PlayerLevelService>();
         AppFlow.initializedApp = false;
         CollectibleItem.CollectedItems.Clear();
         PlayServices.GamesClient.SignOut();

@@ -3,11 +3,11 @@ using UnityEngine;
 
 public static class DebugDraw
 {
-    public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, float width = 1f)
+    public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, float width = 1f)
     {
     }
 
-    public static void DrawCircle(Vector3 center, float radius, Vector3 normal, Color color, float duration = 0f, float width = 1f)
+    public static void DrawCircle(Vector3 center, float radius, Vector3 normal, Color color, float duration, float width = 1f)
     {
     }
 

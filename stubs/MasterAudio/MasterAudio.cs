@@ -1,5 +1,5 @@
-// Stands in for Master Audio (DarkTonic.MasterAudio): keeps the mute, bus and playlist state and
-// logs each sound it is asked to play; nothing is heard.
+// Stands in for Master Audio (DarkTonic.MasterAudio): keeps the mute and playlist state and logs
+// each sound it is asked to play; nothing is heard.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,9 +8,6 @@ namespace DarkTonic.MasterAudio
     public static class MasterAudio
     {
         public static bool MixerMuted { get; private set; }
-        public static bool PlaylistsMuted { get; private set; }
-        public static float PlaylistVolume { get; private set; } = 1f;
-        public static readonly HashSet<string> MutedBuses = new HashSet<string>();
         /// <summary>
         /// The playlist each playlist controller plays.
         /// </summary>
@@ -31,7 +28,7 @@ namespace DarkTonic.MasterAudio
             Play(sType, volumePercentage, 0f);
         }
 
-        public static void PlaySound3DAtTransformAndForget(string sType, Transform sourceTrans = null)
+        public static void PlaySound3DAtTransformAndForget(string sType)
         {
             Play(sType, 1f, 0f);
         }
@@ -43,37 +40,33 @@ namespace DarkTonic.MasterAudio
 
         public static void MuteEverything()
         {
-            MixerMuted = PlaylistsMuted = true;
+            MixerMuted = true;
             Log("mute everything");
         }
 
         public static void UnmuteEverything()
         {
-            MixerMuted = PlaylistsMuted = false;
+            MixerMuted = false;
             Log("unmute everything");
         }
 
         public static void MuteBus(string busName)
         {
-            MutedBuses.Add(busName);
             Log("mute bus " + busName);
         }
 
         public static void UnmuteBus(string busName)
         {
-            MutedBuses.Remove(busName);
             Log("unmute bus " + busName);
         }
 
         public static void MuteAllPlaylists()
         {
-            PlaylistsMuted = true;
             Log("mute playlists");
         }
 
         public static void UnmuteAllPlaylists()
         {
-            PlaylistsMuted = false;
             Log("unmute playlists");
         }
 
@@ -84,7 +77,6 @@ namespace DarkTonic.MasterAudio
 
         public static void FadeAllPlaylistsToVolume(float targetVolume, float fadeTime)
         {
-            PlaylistVolume = targetVolume;
             Log("playlist volume " + targetVolume + " over " + fadeTime + " s");
         }
 

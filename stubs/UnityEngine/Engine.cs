@@ -236,7 +236,6 @@ namespace UnityEngine
             Input.Reset();
             Physics.Reset();
             Random.InitState(0);
-            EventSystems.EventSystem.current = null;
         }
 
         // ---- components, activation and messages ----
@@ -254,11 +253,6 @@ namespace UnityEngine
 
         internal static Component AddComponent(GameObject go, Type type)
         {
-            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform))
-            {
-                Debug.LogError("AddComponent asking for invalid type " + type);
-                return null;
-            }
             foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 if (go.GetComponent(required.m_Type0) == null) AddComponent(go, required.m_Type0);
@@ -469,11 +463,6 @@ namespace UnityEngine
         internal static void Destroy(Object obj, float t)
         {
             if ((object)obj == null) return;
-            if (obj is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-                return;
-            }
             pendingDestroys.Add(new KeyValuePair<Object, double>(obj, time + t));
         }
 
@@ -519,10 +508,6 @@ namespace UnityEngine
                     foreach (Component c in g.components) c.destroyed = true;
                 }
             }
-            else if (obj is Transform)
-            {
-                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
-            }
             else if (obj is Component c)
             {
                 c.dying = true;
@@ -533,10 +518,6 @@ namespace UnityEngine
                 }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
-            }
-            else
-            {
-                obj.destroyed = true;
             }
         }
 
@@ -564,34 +545,22 @@ namespace UnityEngine
         /// Clones the object tree with each component's serialized fields (public or [SerializeField]); references
         /// to objects inside the tree point at their clones. The clone is then woken if it is live.
         /// </summary>
-        internal static Object Clone(Object original, Vector3? position, Quaternion rotation, Transform parent)
+        internal static Object Clone(Object original, Vector3? position, Quaternion rotation)
         {
             if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-            GameObject source = original as GameObject ?? (original is Component comp ? comp.gameObject : null);
-            if ((object)source == null)
-            {
-                Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, map, 0);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
             List<KeyValuePair<Component, Component>> pairs = new List<KeyValuePair<Component, Component>>();
             GameObject clone = CloneTree(source, map, pairs);
             clone.name = source.name + "(Clone)";
             foreach (KeyValuePair<Component, Component> p in pairs) CopyFields(p.Key, p.Value, map, 0);
             Transform t = clone.transform;
-            if (parent != null)
-            {
-                t.parentTransform = parent;
-                parent.children.Add(t);
-            }
             if (position.HasValue)
             {
                 t.position = position.Value;
                 t.rotation = rotation;
             }
-            else if (parent == null)
+            else
             {
                 t.localPosition = source.transform.position;
                 t.localRotation = source.transform.rotation;

@@ -12,8 +12,6 @@ namespace UnityEngine
         internal bool isPrefab;
         internal bool dontDestroy;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -59,7 +57,6 @@ namespace UnityEngine
         public void SetActive(bool value) { Engine.SetActive(this, value); }
 
         public T AddComponent<T>() where T : Component { return (T)Engine.AddComponent(this, typeof(T)); }
-        public Component AddComponent(Type componentType) { return Engine.AddComponent(this, componentType); }
 
         public T GetComponent<T>()
         {
@@ -114,7 +111,7 @@ namespace UnityEngine
             return all.Length > 0 ? all[0] : default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             List<T> list = new List<T>();
             for (Transform t = transform; t != null; t = t.parentTransform)
@@ -133,7 +130,7 @@ namespace UnityEngine
         }
 
         /// <summary>Calls the method on every MonoBehaviour of this object and its children that are active.</summary>
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
         {
             bool received = false;
             foreach (Transform t in GetComponentsInChildren<Transform>())
@@ -180,8 +177,6 @@ namespace UnityEngine
             get { return parentTransform == null ? mLocalRotation : parentTransform.rotation * mLocalRotation; }
             set { mLocalRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
         }
-
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         /// <summary>The product of the scales up the tree (rotation ignored).</summary>
         public Vector3 lossyScale { get { return parentTransform == null ? mLocalScale : Vector3.Scale(parentTransform.lossyScale, mLocalScale); } }

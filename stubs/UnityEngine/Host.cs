@@ -35,7 +35,7 @@ namespace UnityEngine
         /// <summary>Runs one frame of the given length in unscaled seconds.</summary>
         public static void Step(float deltaTime) { Engine.Step(deltaTime); }
 
-        /// <summary>The fingers down from the next frame on: Began/Moved/Stationary are derived, a lifted finger (or one given as Ended) is reported once as Ended.</summary>
+        /// <summary>The fingers down from the next frame on; a lifted finger is reported once as Ended.</summary>
         public static void SetTouches(params Touch[] touches) { Input.pendingTouches = (Touch[])(touches ?? new Touch[0]).Clone(); }
 
         public static void SetMouse(Vector3 position, bool leftButtonDown)

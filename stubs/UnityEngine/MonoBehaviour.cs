@@ -29,7 +29,6 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(string methodName) { Stop(c => c.methodName == methodName); }
-        public void StopCoroutine(IEnumerator routine) { Stop(c => c.root == routine); }
         public void StopCoroutine(Coroutine routine) { Stop(c => c == routine); }
         public void StopAllCoroutines() { Stop(c => true); }
 
@@ -44,13 +43,10 @@ namespace UnityEngine
         /// <summary>Calls the method after the delay in scaled time, while the object is active.</summary>
         public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.PendingInvoke { target = this, methodName = methodName, due = Time.time + time }); }
 
-        public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.target == this); }
         public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.target == this && i.methodName == methodName); }
     }
 
-    public class YieldInstruction { }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -61,10 +57,9 @@ namespace UnityEngine
     /// A running coroutine. Yielding null waits a frame, WaitForSeconds waits in scaled time, an IEnumerator runs
     /// nested at once, and a Coroutine is waited for (its waiters resume as soon as it finishes).
     /// </summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         internal readonly string methodName;
         internal bool done;
         internal bool stopped;
@@ -78,7 +73,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
         {
             this.owner = owner;
-            this.root = root;
             this.methodName = methodName;
             stack.Push(root);
         }

@@ -4,17 +4,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1 }
 
-    /// <summary>Layer names come from a fixed table: Unity's built-in layers and the ones the game uses.</summary>
+    /// <summary>Layer names come from a fixed table of the ones the game uses, at Unity's indices.</summary>
     public struct LayerMask
     {
-        static readonly string[] sNames = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "PlayerCollidable", "PlayerIgnoreCollision", "ObstacleIgnoreCollision", "GUI" };
+        static readonly string[] sNames = { "Default", null, null, null, null, null, null, null, "PlayerCollidable", "PlayerIgnoreCollision", "ObstacleIgnoreCollision" };
 
-        public int value { get; set; }
+        public int value { get; }
 
         public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 
         public static int NameToLayer(string layerName) { return Array.IndexOf(sNames, layerName); }
     }
@@ -96,42 +95,35 @@ namespace UnityEngine
         public float mass = 1f;
         public float drag;
         public float angularDrag = 0.05f;
-        public bool useGravity = true;
         public bool isKinematic;
         public Vector3 velocity;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
             switch (mode)
             {
                 case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
                 case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
             }
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(force), mode); }
-        public void AddRelativeForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddRelativeForce(new Vector3(x, y, z), mode); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) { AddForce(force, mode); }
+        public void AddRelativeForce(float x, float y, float z) { AddForce(transform.TransformDirection(new Vector3(x, y, z)), ForceMode.Force); }
+        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
 
         /// <summary>Pushes away from the explosion (lowered by upwardsModifier), weaker with distance, none past the radius.</summary>
-        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+        public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier)
         {
             Vector3 away = transform.position - explosionPosition;
             float distance = away.magnitude;
             if (explosionRadius > 0f && distance > explosionRadius) return;
             float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
             Vector3 direction = (transform.position - (explosionPosition - Vector3.up * upwardsModifier)).normalized;
-            AddForce(direction * explosionForce * falloff, mode);
+            AddForce(direction * explosionForce * falloff, ForceMode.Force);
         }
     }
 
-    public class ConstantForce : Behaviour
-    {
-        public Vector3 force;
-    }
+    public class ConstantForce : Behaviour { }
 
     public struct JointSpring
     {
@@ -169,37 +161,31 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
         public const int AllLayers = ~0;
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+        static readonly Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         static readonly bool[,] sIgnored = new bool[32, 32];
         static HashSet<long> sTouching = new HashSet<long>();
         static Dictionary<Collider, Vector3> sLastCenters = new Dictionary<Collider, Vector3>();
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
             if (layer1 < 0 || layer2 < 0 || layer1 > 31 || layer2 > 31) return;
-            sIgnored[layer1, layer2] = ignore;
-            sIgnored[layer2, layer1] = ignore;
+            sIgnored[layer1, layer2] = true;
+            sIgnored[layer2, layer1] = true;
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance, layerMask);
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
 
-        public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Ray ray, float maxDistance, int layerMask)
         {
             return Raycast(ray, out RaycastHit hit, maxDistance, layerMask);
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             RaycastHit[] hits = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
@@ -210,7 +196,7 @@ namespace UnityEngine
         /// Every enabled box of a live object on the mask that the ray enters (not starting inside), nearest first.
         /// Queries pass through triggers: the game's own sensor rays must not land on its pickups.
         /// </summary>
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
             foreach (Collider c in LiveColliders())
@@ -226,12 +212,12 @@ namespace UnityEngine
             return hits.ToArray();
         }
 
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+        public static Collider[] OverlapSphere(Vector3 position, float radius)
         {
             List<Collider> found = new List<Collider>();
             foreach (Collider c in LiveColliders())
             {
-                if (c.isTrigger || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (c.isTrigger) continue;
                 Bounds b = c.bounds;
                 Vector3 closest = Vector3.Max(b.min, Vector3.Min(b.max, position));
                 if ((closest - position).sqrMagnitude <= radius * radius) found.Add(c);
@@ -279,7 +265,6 @@ namespace UnityEngine
             Array.Clear(sIgnored, 0, sIgnored.Length);
             sTouching = new HashSet<long>();
             sLastCenters = new Dictionary<Collider, Vector3>();
-            gravity = new Vector3(0f, -9.81f, 0f);
         }
 
         /// <summary>
@@ -294,9 +279,7 @@ namespace UnityEngine
             foreach (Rigidbody body in moving)
             {
                 Vector3 v = body.velocity;
-                if (body.useGravity) v += gravity * dt;
-                ConstantForce constant = body.gameObject.GetComponent<ConstantForce>();
-                if (constant != null && constant.enabled) v += constant.force / body.mass * dt;
+                v += gravity * dt;
                 v *= Mathf.Clamp01(1f - body.drag * dt);
                 body.velocity = v;
                 targets.Add(body.transform.position + v * dt);

@@ -76,39 +76,19 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    /// <summary>Emits nothing; keeps its lifetime setting and whether it is playing.</summary>
+    /// <summary>Emits nothing; keeps its lifetime setting.</summary>
     public class ParticleSystem : Component
     {
         public float startLifetime = 5f;
 
-        public bool isPlaying { get; private set; }
-
-        public void Play(bool withChildren = true) { SetPlaying(true, withChildren); }
-        public void Stop(bool withChildren = true) { SetPlaying(false, withChildren); }
-
-        void SetPlaying(bool playing, bool withChildren)
-        {
-            if (!withChildren)
-            {
-                isPlaying = playing;
-                return;
-            }
-            foreach (ParticleSystem ps in GetComponentsInChildren<ParticleSystem>(true)) ps.isPlaying = playing;
-        }
+        public void Play(bool withChildren) { }
+        public void Stop(bool withChildren) { }
     }
 
-    /// <summary>Plays nothing; remembers the clip last asked for.</summary>
+    /// <summary>Plays nothing.</summary>
     public class Animation : Behaviour
     {
-        string mPlaying;
-
-        public bool isPlaying { get { return mPlaying != null; } }
-
-        public bool Play(string animation)
-        {
-            mPlaying = animation;
-            return true;
-        }
+        public void Play(string animation) { }
     }
 
     /// <summary>Holds no sound; Host.NewAudioClip makes one with a name and length.</summary>

@@ -9,9 +9,6 @@ namespace UnityEngine
     {
         byte[] mBytes;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { mBytes = Encoding.UTF8.GetBytes(text); }
-
         public string text { get { return Encoding.UTF8.GetString(mBytes); } }
 
         internal static TextAsset FromFile(string file)
@@ -22,8 +19,6 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) { return Load<Object>(path); }
-
         /// <summary>
         /// The object registered under the path (a prefab's component when a component type is asked for), else a text
         /// asset read from Resources/&lt;path&gt;.&lt;any extension&gt; beside the program, else null.
@@ -37,7 +32,6 @@ namespace UnityEngine
             }
             if (asset is T found) return found;
             if (asset is GameObject go && typeof(Component).IsAssignableFrom(typeof(T))) return (T)(object)go.GetComponent(typeof(T));
-            if (asset is Component c && typeof(T) == typeof(GameObject)) return (T)(object)c.gameObject;
             return null;
         }
 

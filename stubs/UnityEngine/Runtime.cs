@@ -12,21 +12,21 @@ namespace UnityEngine
     {
         public static float time { get { return (float)(Engine.inFixed ? Engine.fixedTime : Engine.time); } }
         public static float deltaTime { get { return Engine.inFixed ? Engine.fixedDeltaTime : Engine.deltaTime; } }
-        public static float fixedDeltaTime { get { return Engine.fixedDeltaTime; } set { Engine.fixedDeltaTime = value; } }
+        public static float fixedDeltaTime { get { return Engine.fixedDeltaTime; } }
         public static float timeScale { get { return Engine.timeScale; } set { Engine.timeScale = value; } }
         public static float realtimeSinceStartup { get { return (float)Engine.unscaledTime; } }
         public static int frameCount { get { return Engine.frameCount; } }
     }
 
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Ended = 3, Canceled = 4 }
 
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
+        public float pressure { get; }
+        public float maximumPossiblePressure { get; }
     }
 
     /// <summary>The host's input, taken at the start of each frame. As on a phone, the first touch also drives the mouse.</summary>
@@ -43,20 +43,10 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            List<Touch> touches = new List<Touch>();
-            foreach (Touch t in pendingTouches)
-            {
-                Touch touch = t;
-                if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled)
-                {
-                    int before = Array.FindIndex(sTouches, p => p.fingerId == t.fingerId && p.phase != TouchPhase.Ended && p.phase != TouchPhase.Canceled);
-                    touch.phase = before < 0 ? TouchPhase.Began : sTouches[before].position == t.position ? TouchPhase.Stationary : TouchPhase.Moved;
-                }
-                touches.Add(touch);
-            }
+            List<Touch> touches = new List<Touch>(pendingTouches);
             foreach (Touch p in sTouches)
             {
-                if (p.phase != TouchPhase.Ended && p.phase != TouchPhase.Canceled && !touches.Exists(t => t.fingerId == p.fingerId))
+                if (p.phase != TouchPhase.Ended && !touches.Exists(t => t.fingerId == p.fingerId))
                 {
                     Touch lifted = p;
                     lifted.phase = TouchPhase.Ended;
@@ -64,10 +54,9 @@ namespace UnityEngine
                 }
             }
             sTouches = touches.ToArray();
-            pendingTouches = Array.FindAll(pendingTouches, t => t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled);
 
             sLeftBefore = sLeft;
-            bool fingerDown = sTouches.Length > 0 && sTouches[0].phase != TouchPhase.Ended && sTouches[0].phase != TouchPhase.Canceled;
+            bool fingerDown = sTouches.Length > 0 && sTouches[0].phase != TouchPhase.Ended;
             sLeft = pendingMouseDown || fingerDown;
             sMouse = sTouches.Length > 0 ? (Vector3)sTouches[0].position : pendingMouse;
             sKeysBefore = sKeys;
@@ -108,13 +97,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>"Horizontal" and "Vertical" from the arrow keys; other axes (the scroll wheel) rest at 0.</summary>
-        public static float GetAxis(string axisName)
-        {
-            if (axisName == "Horizontal") return (GetKey(KeyCode.RightArrow) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) ? 1f : 0f);
-            if (axisName == "Vertical") return (GetKey(KeyCode.UpArrow) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) ? 1f : 0f);
-            return 0f;
-        }
+        /// <summary>The host has no scroll wheel: every axis rests at 0.</summary>
+        public static float GetAxis(string axisName) { return 0f; }
     }
 
     public static class Screen
@@ -123,7 +107,7 @@ namespace UnityEngine
         public static int height { get { return Engine.screenHeight; } }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
     public static class Application
     {
@@ -149,8 +133,6 @@ namespace UnityEngine
             Debug.Log("Application.Quit");
             Host.QuitRequested = true;
         }
-
-        public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
     }
 
     public static class SystemInfo
@@ -170,23 +152,16 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.Error.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter = 4, LowerLeft = 6 }
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, Comma = 44, Minus = 45, Period = 46, Slash = 47,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift = 304, RightControl = 305, LeftControl = 306, RightAlt = 307, LeftAlt = 308
+        Escape = 27, Comma = 44, Period = 46, C = 99, D = 100, I = 105, T = 116,
+        RightArrow = 275, LeftArrow = 276, RightShift = 303, LeftShift = 304
     }
 }

@@ -34,10 +34,6 @@ namespace UnityEngine.EventSystems
     /// <summary>Each frame it has its input module process input; RaycastAll casts through every live camera.</summary>
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current { get; set; }
-
-        void OnEnable() { current = this; }
-
         void Update()
         {
             StandaloneInputModule module = GetComponent<StandaloneInputModule>();

@@ -1,15 +1,12 @@
-// Stands in for 2D Toolkit's tk2dSprite and tk2dClippedSprite: sprites that keep what they show;
-// nothing is rendered.
+// Stands in for 2D Toolkit's tk2dSprite and tk2dClippedSprite: sprites; nothing is rendered.
 using UnityEngine;
 
 public class tk2dSprite : MonoBehaviour
 {
     public int spriteId;
-    public string spriteName;
 
     public void SetSprite(string name)
     {
-        spriteName = name;
     }
 }
 
@@ -18,7 +15,7 @@ public class tk2dClippedSprite : MonoBehaviour
     /// <summary>
     /// The shown part of the sprite, as fractions of its size.
     /// </summary>
-    public Rect ClipRect = new Rect(0f, 0f, 1f, 1f);
+    public Rect ClipRect;
     public Vector2 size = Vector2.one;
 
     /// <summary>

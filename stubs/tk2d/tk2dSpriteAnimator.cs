@@ -1,5 +1,5 @@
 // Stands in for 2D Toolkit's tk2dSpriteAnimator and tk2dSpriteAnimationClip: plays a clip's frames
-// at its fps on the object's tk2dSprite; nothing is rendered.
+// at its fps; nothing is rendered.
 using System;
 using UnityEngine;
 
@@ -64,12 +64,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
             {
                 AnimationCompleted(this, clip);
             }
-            return;
-        }
-        tk2dSprite sprite = GetComponent<tk2dSprite>();
-        if (sprite != null && clip.frames.Length > 0)
-        {
-            sprite.spriteId = clip.frames[frame % clip.frames.Length];
         }
     }
 }

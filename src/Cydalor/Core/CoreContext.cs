@@ -9,18 +9,9 @@ namespace Cydalor.Core
     {
         EventDispatcher mEventDispatcher = new EventDispatcher();
 
-        /// <summary>
-        /// A service destroyed without Deactivate (e.g. by the engine tearing every object down)
-        /// gives its slot up to the new one.
-        /// </summary>
         public void RegisterService<T>(BaseService service) where T : BaseService
         {
-            var registry = ServiceRegistry.Instance;
-            if (registry.IsServiceRegistered<T>() && registry.GetRegisteredService<T>() == null)
-            {
-                registry.UnregisterService<T>();
-            }
-            registry.RegisterService<T>(service);
+            ServiceRegistry.Instance.RegisterService<T>(service);
         }
 
         public void UnregisterService<T>() where T : BaseService

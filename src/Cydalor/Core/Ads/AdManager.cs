@@ -24,7 +24,7 @@ namespace Cydalor.Core.Ads
 		Dictionary<string, AdPreloadRequest> mAdPreloadRequests = new Dictionary<string, AdPreloadRequest>();
 		Dictionary<string, AdProvider> mAdProviders = new Dictionary<string, AdProvider>();
 		Dictionary<string, int> providerFailureCount = new Dictionary<string, int>();
-		ActionQueue mActionQueue = new ActionQueue();
+		Async.ActionQueue mActionQueue = new Async.ActionQueue();
 		int providersSucceeded;
 		int providersFailed;
 		AdProviderInitializedDelegate initSucceededCallback;

@@ -5,19 +5,15 @@ using UnityEngine;
 namespace Cydalor.Core.Utility
 {
     /// <summary>
-    /// Eases a GameObject's local position and/or local scale from where they are to the set
-    /// values. Runs on unscaled time, so it still animates while the game is paused. A zero
-    /// Duration applies the end values at once.
+    /// Eases a GameObject's local position to LocalPosition when MovePosition is set. Runs on
+    /// unscaled time, so it still animates while the game is paused. A zero Duration ends at once.
     /// </summary>
     [Serializable]
     public class Tween
     {
         public float Duration = 0.3f;
-        public EaseType EaseType = EaseType.QuadraticOut;
         public bool MovePosition;
         public Vector3 LocalPosition;
-        public bool ChangeScale;
-        public Vector3 LocalScale = Vector3.one;
 
         public TweenHandle Play(GameObject target)
         {
@@ -35,27 +31,14 @@ namespace Cydalor.Core.Utility
         {
             Transform trans = target.transform;
             Vector3 startPosition = trans.localPosition;
-            Vector3 startScale = trans.localScale;
             float startTime = Time.realtimeSinceStartup;
 
             while (true)
             {
-                // A target destroyed mid-tween ends it without completing.
-                if (!target)
-                {
-                    handle.Abandon();
-                    yield break;
-                }
-
                 float t = Time.realtimeSinceStartup - startTime;
-                float amount = Easing.Ease(0f, 1f, Duration, t, EaseType);
                 if (MovePosition)
                 {
-                    trans.localPosition = startPosition + (LocalPosition - startPosition) * amount;
-                }
-                if (ChangeScale)
-                {
-                    trans.localScale = startScale + (LocalScale - startScale) * amount;
+                    trans.localPosition = startPosition + (LocalPosition - startPosition) * Easing.Ease(0f, 1f, Duration, t, EaseType.QuadraticOut);
                 }
 
                 if (t >= Duration)
@@ -102,10 +85,7 @@ namespace Cydalor.Core.Utility
                 return;
             }
             mCancelled = true;
-            if (Routine != null)
-            {
-                TweenRunner.Main.StopCoroutine(Routine);
-            }
+            TweenRunner.Main.StopCoroutine(Routine);
         }
 
         /// <summary>
@@ -117,11 +97,6 @@ namespace Cydalor.Core.Utility
             {
                 yield return null;
             }
-        }
-
-        internal void Abandon()
-        {
-            mCancelled = true;
         }
 
         internal void Complete()
