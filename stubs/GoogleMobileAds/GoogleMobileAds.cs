@@ -40,12 +40,12 @@ namespace GoogleMobileAds.Api
         {
             if (string.IsNullOrEmpty(adUnitId))
             {
-                Raise(OnAdFailedToLoad);
+                OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
                 return;
             }
             loaded = true;
             Debug.Log("GoogleMobileAds: interstitial " + adUnitId + " loaded");
-            Raise(OnAdLoaded);
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded()
@@ -64,16 +64,8 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("GoogleMobileAds: interstitial " + adUnitId + " shown");
-            Raise(OnAdOpening);
-            Raise(OnAdClosed);
-        }
-
-        private void Raise(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -107,11 +99,11 @@ namespace GoogleMobileAds.Api
             loaded = !string.IsNullOrEmpty(adUnitId);
             if (!loaded)
             {
-                Raise(OnAdFailedToLoad);
+                OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
                 return;
             }
             Debug.Log("GoogleMobileAds: rewarded video " + adUnitId + " loaded");
-            Raise(OnAdLoaded);
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded()
@@ -130,17 +122,9 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("GoogleMobileAds: rewarded video " + adUnitId + " shown");
-            Raise(OnAdOpening);
-            Raise(OnAdRewarded);
-            Raise(OnAdClosed);
-        }
-
-        private void Raise(EventHandler handler)
-        {
-            if (handler != null)
-            {
-                handler(this, EventArgs.Empty);
-            }
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnAdRewarded?.Invoke(this, EventArgs.Empty);
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 }
