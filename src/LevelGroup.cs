@@ -76,7 +76,7 @@ public class LevelGroup {
 			LevelBlock template = Resources.Load<LevelBlock>(blockPath);
 
 			// Setup all the templates we know about that are enabled that aren't the most recent block
-			if (IsTemplateDisabled(disabledTemplates, template) || template == previousTemplate) {
+			if (IsTemplateDisabled(disabledTemplates, template)) {
 				continue;
 			}
 
@@ -87,6 +87,9 @@ public class LevelGroup {
 					//We found a themed template, use it
 					blockTemplate = themedTemplate;
 				}
+			}
+			if (blockTemplate == previousTemplate) {
+				continue;
 			}
 			templates.Add(blockTemplate);
 		}

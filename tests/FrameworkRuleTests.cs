@@ -3,18 +3,27 @@ using System.IO;
 using Cydalor.Core;
 using Cydalor.Core.Async;
 using Cydalor.Core.Event;
+using Cydalor.Core.UI;
 using Cydalor.Core.Utility;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The framework's rules, called directly: services, per-object data, events, config, saved player
-/// values, action queue, tweens and the math helpers.
+/// The framework's rules, called directly: services, per-object data, events, menus, config, saved
+/// player values, action queue, tweens and the math helpers.
 /// </summary>
 public class FrameworkRuleTests
 {
     public class ProbeService : Service<ProbeService>
+    {
+    }
+
+    public class ProbeMenu : UIMenu
+    {
+    }
+
+    public class AbsentMenu : UIMenu
     {
     }
 
@@ -82,6 +91,29 @@ public class FrameworkRuleTests
         dispatcher.DispatchEvent(new Ping() { Value = 2 });
         dispatcher.DispatchEvent("hi");
         Assert.Equal(new[] { "first 1", "second 1", "second 2", "late 2", "text hi" }, heard);
+    }
+
+    [Fact]
+    public void UIManager_ShowAndHideCallBackFirstThenOneShotOpenedAndClosed()
+    {
+        Game.Fresh();
+        ProbeMenu menu = new GameObject("Probe").AddComponent<ProbeMenu>();
+        UIManager manager = new GameObject("UI").AddComponent<UIManager>();
+        Host.Step(0f);
+        Assert.False(menu.gameObject.activeSelf);
+        Assert.Throws<System.ArgumentException>(() => manager.ShowMenu<AbsentMenu>());
+
+        List<string> calls = new List<string>();
+        menu.OnOpened += () => calls.Add("opened");
+        menu.OnClosed += () => calls.Add("closed");
+        manager.ShowMenu<ProbeMenu>(() => calls.Add("shown"));
+        Assert.True(menu.IsVisible() && menu.gameObject.activeSelf);
+        manager.ShowMenu<ProbeMenu>(() => calls.Add("shown again"));
+        manager.HideMenu<ProbeMenu>(() => calls.Add("hidden"));
+        Assert.False(menu.gameObject.activeSelf);
+        manager.ShowMenu<ProbeMenu>(() => calls.Add("shown"));
+        manager.HideMenu<ProbeMenu>(() => calls.Add("hidden"));
+        Assert.Equal(new[] { "shown", "opened", "shown again", "hidden", "closed", "shown", "hidden" }, calls);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cydalor.Core;
 using DarkTonic.MasterAudio;
 using UnityEngine;
@@ -7,7 +8,7 @@ using Xunit;
 
 /// <summary>
 /// The game's own rules, called directly: powerup stock, player levels, the goal ladder, the
-/// inventory, when a view ad is due and how muting adds up.
+/// inventory, when a view ad is due, how muting adds up, level groups and panning, and the tilt.
 /// </summary>
 public class GameRuleTests
 {
@@ -155,5 +156,115 @@ public class GameRuleTests
         PlayerConfig.Set("AudioMutedByPlayer", 1);
         game.Unmute();
         Assert.True(game.IsMuted());
+    }
+
+    static LevelGroup Group(params string[] names)
+    {
+        LevelGroup group = new LevelGroup();
+        group.blockPaths.AddRange(names.Select(name => Prefabs.BlockRoot + name));
+        return group;
+    }
+
+    static LevelBlock Block(string path)
+    {
+        return Resources.Load<LevelBlock>(Prefabs.BlockRoot + path);
+    }
+
+    [Fact]
+    public void LevelGroup_ThemeReplacesTheSegmentAfterLevelBlocksOrFallsBackForTheWholeGroup()
+    {
+        Game.Fresh();
+        Prefabs.Register();
+        LevelGroup group = Group("Base/Flat", "Base/Brains");
+        group.SetTheme("Night");
+        Assert.Equal("Prefabs/LevelBlocks/Night/Brains", group.GetThemedPath(group.blockPaths[1]));
+        Assert.Equal("Prefabs/LevelBlocks/Base/Brains", group.GetThemedPath(group.blockPaths[1], "Base"));
+        Assert.Equal("Night/B/C", group.GetThemedPath("A/B/C"));
+        Assert.Equal("A/B", group.GetThemedPath("A/B"));
+        Assert.Same(Block("Night/Brains"), group.GetBlock(1));
+        Assert.Null(group.GetBlock(2));
+
+        // The headstart block has no themed copy, so the whole group stays unthemed.
+        group = Group("Headstart", "Base/Brains");
+        group.SetTheme("Night");
+        Assert.Same(Block("Base/Brains"), group.GetBlock(1));
+    }
+
+    [Fact]
+    public void LevelGroup_EachRefillServesEveryLoadableBlockOnceAndNeverStartsWithTheLast()
+    {
+        Game.Fresh();
+        Prefabs.Register();
+        string[] names = { "Flat", "Brains", "BigBrain", "Crystals" };
+        LevelGroup group = Group(names.Select(name => "Base/" + name).Append("Base/Missing").ToArray());
+        group.SetTheme("Night");
+        LevelBlock[] night = names.Select(name => Block("Night/" + name)).ToArray();
+        LevelBlock last = null;
+        for (int refill = 0; refill < 20; refill++)
+        {
+            LevelBlock[] served = Enumerable.Range(0, 4).Select(i => group.GetRandomBlockTemplate()).ToArray();
+            Assert.NotSame(last, served[0]);
+            Assert.Equal(night.OrderBy(b => b.name), served.OrderBy(b => b.name));
+            last = served[3];
+        }
+        Assert.Same(Block("Base/Flat"), Group("Base/Flat").GetRandomBlockTemplate());
+    }
+
+    [Fact]
+    public void LevelPanner_PanningDropsBlocksOffScreenAndReplaysTheVisitedOnesBothWays()
+    {
+        Game.ToPlayScreen();
+        LevelPanner panner = LevelPanner.MainPanner;
+        Dictionary<int, LevelBlock> visited = panner.spawnedBlocks.ToDictionary(b => b.index, b => b.template);
+        int spawned = 0;
+        panner.onBlockSpawned += block =>
+        {
+            spawned++;
+            if (visited.ContainsKey(block.index))
+            {
+                Assert.Same(visited[block.index], block.template);
+            }
+            visited[block.index] = block.template;
+        };
+
+        panner.Pan(150f);
+        int last = panner.spawnedBlocks.Last.Value.index;
+        Assert.True(panner.spawnedBlocks.First.Value.index > 0);
+        Assert.Equal(Enumerable.Range(panner.spawnedBlocks.First.Value.index, panner.spawnedBlocks.Count), panner.spawnedBlocks.Select(b => b.index));
+        Assert.True(panner.GetLevelBounds().min.x <= panner.GetScreenBounds().min.x && panner.GetLevelBounds().max.x >= panner.GetScreenBounds().max.x);
+        Assert.Equal(panner.spawnedBlocks.SelectMany(b => b.checkpoints).OrderBy(c => c.GetInstanceID()), LevelPanner.AllCheckpoints.OrderBy(c => c.GetInstanceID()));
+
+        spawned = 0;
+        panner.Pan(-150f);
+        Assert.Equal(0, panner.spawnedBlocks.First.Value.index);
+        panner.Pan(150f);
+        Assert.True(spawned > last);
+        Assert.Equal(last, visited.Keys.Max());
+    }
+
+    [Fact]
+    public void Player_TiltWrapsIntoOneTurnLeaningBackIsNegativeAndPastMaxIsOverleaning()
+    {
+        Game.ToRun();
+        Player player = Player.Main;
+        List<float> overleaned = new List<float>();
+        player.onOverleanedDelegate += (p, amount) => overleaned.Add(amount);
+        player.Tilt(-player.GetTilt());
+        float step = player.maxTilt / 360f;
+
+        player.Tilt(-step / 2f);
+        Assert.Equal(1f - step / 2f, player.GetTilt(), 4);
+        Assert.Equal(-0.5f, player.GetTiltBlend(), 3);
+        Assert.Equal(player.maxTilt / 2f, player.transform.rotation.eulerAngles.z, 1);
+        player.Tilt(step);
+        Assert.Equal(0.5f, player.GetTiltBlend(), 3);
+        Assert.Empty(overleaned);
+
+        // Past the maximum, the game takes the step back.
+        player.Tilt(step);
+        Assert.Equal(new[] { step }, overleaned);
+        Assert.Equal(0.5f, player.GetTiltBlend(), 3);
+        Assert.Equal(360f - player.maxTilt / 2f, player.transform.rotation.eulerAngles.z, 1);
+        Assert.True(player.playerHead.IsPlaying(player.overTiltHeadAnimations));
     }
 }

@@ -29,6 +29,8 @@ public class RunTests
         Game.WaitFor(() => Player.Main != null && Game.Visible<TutorialOverlayMenu>(), 3f);
         Assert.False(Game.Visible<PowerUpMenu>());
 
+        // The plain start group all the way, so no obstacle ends the run first.
+        LevelPanner.MainPanner.levelGroups[0].nextGroup = null;
         Game.Drive(20f, () => GameManager.Main.distanceTravelled > 130f);
         Assert.False(Game.Visible<TutorialOverlayMenu>());
         Assert.True(Game.Saved<bool>("DisableTutorialText"));
