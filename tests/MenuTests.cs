@@ -84,7 +84,9 @@ public class MenuTests
         Game.WaitFor(() => Game.Visible<GameUIMenu>(), 2f);
         Assert.False(GameManager.Main.IsPaused());
 
-        Game.Do("click GameUIMenu.PlayPause");
+        // Going to the background pauses the run too.
+        Host.SetApplicationPaused(true);
+        Assert.True(Game.Visible<PauseMenu>());
         Player before = Player.Main;
         Game.Do("click PauseMenu.Restart");
         Game.WaitFor(() => GameManager.Main.IsPlaying() && Player.Main != null && Player.Main != before, 6f);

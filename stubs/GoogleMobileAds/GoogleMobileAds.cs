@@ -21,30 +21,35 @@ public class AdRequest
 
 namespace GoogleMobileAds.Api
 {
-    public class InterstitialAd
+    /// <summary>
+    /// What both kinds of ad share: one with a unit id loads at once when asked; shown, it plays to
+    /// its end once.
+    /// </summary>
+    public abstract class Ad
     {
-        private readonly string adUnitId;
+        protected string adUnitId;
         private bool loaded;
+        private readonly string kind;
 
         public event EventHandler OnAdLoaded;
         public event EventHandler OnAdFailedToLoad;
         public event EventHandler OnAdOpening;
         public event EventHandler OnAdClosed;
 
-        public InterstitialAd(string adUnitId)
+        protected Ad(string kind)
         {
-            this.adUnitId = adUnitId;
+            this.kind = kind;
         }
 
-        public void LoadAd(AdRequest request)
+        protected void Load()
         {
-            if (string.IsNullOrEmpty(adUnitId))
+            loaded = !string.IsNullOrEmpty(adUnitId);
+            if (!loaded)
             {
                 OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
                 return;
             }
-            loaded = true;
-            Debug.Log("GoogleMobileAds: interstitial " + adUnitId + " loaded");
+            Debug.Log("GoogleMobileAds: " + kind + " " + adUnitId + " loaded");
             OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
@@ -53,9 +58,6 @@ namespace GoogleMobileAds.Api
             return loaded;
         }
 
-        /// <summary>
-        /// Plays the loaded ad to its end; an interstitial shows once.
-        /// </summary>
         public void Show()
         {
             if (!loaded)
@@ -63,23 +65,45 @@ namespace GoogleMobileAds.Api
                 return;
             }
             loaded = false;
-            Debug.Log("GoogleMobileAds: interstitial " + adUnitId + " shown");
+            Debug.Log("GoogleMobileAds: " + kind + " " + adUnitId + " shown");
             OnAdOpening?.Invoke(this, EventArgs.Empty);
+            Played();
             OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Called when the ad has played, before it closes.
+        /// </summary>
+        protected virtual void Played()
+        {
         }
     }
 
-    public class RewardBasedVideoAd
+    public class InterstitialAd : Ad
+    {
+        public InterstitialAd(string adUnitId) : base("interstitial")
+        {
+            this.adUnitId = adUnitId;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            Load();
+        }
+    }
+
+    /// <summary>
+    /// Playing the video to its end earns the reward.
+    /// </summary>
+    public class RewardBasedVideoAd : Ad
     {
         private static RewardBasedVideoAd instance;
-        private string adUnitId;
-        private bool loaded;
 
-        public event EventHandler OnAdLoaded;
-        public event EventHandler OnAdFailedToLoad;
-        public event EventHandler OnAdOpening;
         public event EventHandler OnAdRewarded;
-        public event EventHandler OnAdClosed;
+
+        private RewardBasedVideoAd() : base("rewarded video")
+        {
+        }
 
         public static RewardBasedVideoAd Instance
         {
@@ -96,35 +120,12 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request, string adUnitId)
         {
             this.adUnitId = adUnitId;
-            loaded = !string.IsNullOrEmpty(adUnitId);
-            if (!loaded)
-            {
-                OnAdFailedToLoad?.Invoke(this, EventArgs.Empty);
-                return;
-            }
-            Debug.Log("GoogleMobileAds: rewarded video " + adUnitId + " loaded");
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            Load();
         }
 
-        public bool IsLoaded()
+        protected override void Played()
         {
-            return loaded;
-        }
-
-        /// <summary>
-        /// Plays the loaded video to its end, which earns the reward.
-        /// </summary>
-        public void Show()
-        {
-            if (!loaded)
-            {
-                return;
-            }
-            loaded = false;
-            Debug.Log("GoogleMobileAds: rewarded video " + adUnitId + " shown");
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdRewarded?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -11,7 +11,7 @@ namespace DarkTonic.MasterAudio
         /// <summary>
         /// The playlist each playlist controller plays.
         /// </summary>
-        public static readonly Dictionary<string, string> Playlists = new Dictionary<string, string>();
+        private static readonly Dictionary<string, string> Playlists = new Dictionary<string, string>();
 
         public static void PlaySound(string sType, float volumePercentage = 1f, float? pitch = null, float delaySoundTime = 0f)
         {

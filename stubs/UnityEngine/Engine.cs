@@ -46,7 +46,7 @@ namespace UnityEngine
         internal static float deltaTime, timeScale = 1f, fixedDeltaTime = 0.02f;
         internal static int frameCount;
         internal static bool inFixed;
-        internal static int screenWidth = 1280, screenHeight = 720;
+        internal const int screenWidth = 1280, screenHeight = 720;
 
         // ---- scenes and the frame loop ----
 
@@ -231,8 +231,6 @@ namespace UnityEngine
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
             frameCount = 0;
-            screenWidth = 1280;
-            screenHeight = 720;
             Input.Reset();
             Physics.Reset();
             Random.InitState(0);

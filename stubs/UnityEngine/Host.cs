@@ -1,4 +1,4 @@
-// Part of the stand-in for the Unity engine: the host API (scenes, prefabs, resources, frames, input, screen).
+// Part of the stand-in for the Unity engine: the host API (scenes, prefabs, resources, frames, input, app pause).
 using System;
 using System.IO;
 
@@ -49,12 +49,6 @@ namespace UnityEngine
         {
             if (down) Input.pendingKeys.Add(key);
             else Input.pendingKeys.Remove(key);
-        }
-
-        public static void SetScreen(int width, int height)
-        {
-            Engine.screenWidth = width;
-            Engine.screenHeight = height;
         }
 
         /// <summary>The app goes to the background (true) or comes back: OnApplicationFocus and OnApplicationPause to every live behaviour.</summary>
