@@ -15,7 +15,7 @@ using UnityEngine.UI;
 public static class Commands
 {
     public const float FrameTime = 1f / 60f;
-    public const string Usage = "Commands: wait S | hold left|right S | press KEY | click Menu.Button | swipe left|right | select NAME INDEX | alert TEXT | show | quit";
+    public const string Usage = "Commands: wait S | hold left|right S | press KEY [S] | click Menu.Button | swipe left|right | select NAME INDEX | alert TEXT | show | quit";
 
     /// <summary>
     /// Set by "quit"; Application.Quit sets Host.QuitRequested.
@@ -52,15 +52,15 @@ public static class Commands
                 return Hold(args[0] == "left", seconds);
             case "press":
                 KeyCode key;
-                if (args.Length != 1 || !Enum.TryParse(args[0], true, out key) || !Enum.IsDefined(typeof(KeyCode), key))
+                if (args.Length < 1 || args.Length > 2 || !Enum.TryParse(args[0], true, out key) || !Enum.IsDefined(typeof(KeyCode), key) || !TryParse(args.Length > 1 ? args[1] : "0", out seconds))
                 {
                     break;
                 }
                 Host.SetKey(key, true);
-                Frame();
+                Frames(Mathf.Max(seconds, FrameTime));
                 Host.SetKey(key, false);
                 Frame();
-                return "Pressed " + key + ".";
+                return "Pressed " + key + (args.Length > 1 ? " for " + args[1] + " s." : ".");
             case "click":
                 if (args.Length != 1)
                 {

@@ -12,11 +12,16 @@ public class Setting : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The button state follows whether social services are already available at startup.
+	/// The button states follow the saved sound choice and whether social services are already
+	/// available at startup.
 	/// </summary>
 	public void Start()
 	{
 		PlayerConfig.LoadComplete += this.ReloadSettings;
+		if (PlayerConfig.Get<int>("AudioMutedByPlayer", 0) >= 1)
+		{
+			SoundOFF();
+		}
 		if (SingletonBehaviour<SocialGameServices>.Main.IsAvailable())
 		{
 			GooglePlayServiceOn();

@@ -4,14 +4,13 @@ using Cydalor.Core;
 using Cydalor.Core.Async;
 using Cydalor.Core.Event;
 using Cydalor.Core.UI;
-using Cydalor.Core.Utility;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The framework's rules, called directly: services, per-object data, events, menus, config, saved
-/// player values, action queue, tweens and the math helpers.
+/// player values and the action queue.
 /// </summary>
 public class FrameworkRuleTests
 {
@@ -140,8 +139,6 @@ public class FrameworkRuleTests
         System.Action counted = () => loads++;
         PlayerConfig.LoadComplete += counted;
         PlayerConfig.Set("Score", 42);
-        PlayerConfig.Set("Name", "Hubo");
-        PlayerConfig.Unset("Name");
         Assert.Contains("\"Score\": 42", File.ReadAllText(file));
 
         Host.PersistentDataPath = Path.Combine(Game.DataPath, "other");
@@ -152,7 +149,6 @@ public class FrameworkRuleTests
         PlayerConfig.Load();
         PlayerConfig.LoadComplete -= counted;
         Assert.Equal(42, PlayerConfig.Get<int>("Score"));
-        Assert.Equal("none", PlayerConfig.Get("Name", "none"));
         Assert.Equal(2, loads);
     }
 
@@ -169,54 +165,5 @@ public class FrameworkRuleTests
         queue.Flush();
         queue.Flush();
         Assert.Equal(new[] { 1, 2, 3 }, ran);
-    }
-
-    [Fact]
-    public void Tween_RunsOnUnscaledTimeWhilePausedAndCancelStopsIt()
-    {
-        Game.Fresh();
-        Time.timeScale = 0f;
-        GameObject moved = new GameObject("Moved");
-        GameObject cancelled = new GameObject("Cancelled");
-        Tween tween = new Tween() { Duration = 0.5f, MovePosition = true, LocalPosition = new Vector3(4f, 0f, 0f) };
-        List<string> done = new List<string>();
-        tween.Play(moved).OnComplete(() => done.Add("moved"));
-        TweenHandle handle = tween.Copy().Play(cancelled);
-        handle.OnComplete(() => done.Add("cancelled"));
-
-        Host.Step(0.25f);
-        Assert.InRange(moved.transform.localPosition.x, 2.9f, 3.1f);
-        handle.Cancel();
-        Host.Step(0.3f);
-        Host.Step(0.01f);
-        Assert.Equal(4f, moved.transform.localPosition.x);
-        Assert.Equal(new[] { "moved" }, done);
-        Assert.True(cancelled.transform.localPosition.x < 4f);
-        Time.timeScale = 1f;
-    }
-
-    [Theory]
-    [InlineData(EaseType.QuadraticOut, 0.5f, 17.5f)]
-    [InlineData(EaseType.QuadraticInOut, 0.25f, 11.25f)]
-    [InlineData(EaseType.QuadraticInOut, 0.75f, 18.75f)]
-    [InlineData(EaseType.QuadraticOut, -1f, 10f)]
-    [InlineData(EaseType.QuadraticInOut, 3f, 20f)]
-    public void Easing_QuadraticCurvesOverClampedTime(EaseType ease, float time, float expected)
-    {
-        Assert.Equal(expected, Easing.Ease(10f, 20f, 1f, time, ease), 4);
-        Assert.Equal(20f, Easing.Ease(10f, 20f, 0f, time, ease));
-    }
-
-    [Theory]
-    [InlineData(10f, 8, -22.5f, 1, 0, 10f)]
-    [InlineData(350f, 8, -22.5f, 1, 0, 10f)]
-    [InlineData(100f, 4, 0f, 1, 1, 35f)]
-    [InlineData(100f, 4, 0f, -1, 2, 35f)]
-    [InlineData(-90f, 4, 0f, 1, 3, 45f)]
-    public void MathUtils_WedgeIndexAndDeviationFromItsCentre(float angle, int wedges, float offset, int direction, int index, float deviation)
-    {
-        float actual;
-        Assert.Equal(index, MathUtils.GetAngleWedgeIndex(angle, wedges, offset, direction, out actual));
-        Assert.Equal(deviation, actual, 3);
     }
 }

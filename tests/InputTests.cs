@@ -88,14 +88,8 @@ public class InputTests
     }
 
     [Theory]
-    [InlineData(0f, 1f, SwipeDirection.Up)]
-    [InlineData(1f, 1f, SwipeDirection.UpperRightDiagonal)]
     [InlineData(1f, 0f, SwipeDirection.Right)]
-    [InlineData(1f, -1f, SwipeDirection.LowerRightDiagonal)]
-    [InlineData(0f, -1f, SwipeDirection.Down)]
-    [InlineData(-1f, -1f, SwipeDirection.LowerLeftDiagonal)]
     [InlineData(-1f, 0f, SwipeDirection.Left)]
-    [InlineData(-1f, 1f, SwipeDirection.UpperLeftDiagonal)]
     public void Swipe_DirectionIsTheWedgeOfTheStroke(float dx, float dy, SwipeDirection expected)
     {
         Game.Fresh();

@@ -206,6 +206,10 @@ public class MenuTests
         Assert.Equal(1, Game.Saved<int>("AudioMutedByPlayer"));
         Assert.True(MasterAudio.MixerMuted);
         Assert.Contains("\"AudioMutedByPlayer\": 1", File.ReadAllText(Path.Combine(Game.DataPath, "PlayerConfig.json")));
+        // A second boot on the same data keeps the sound off until it is turned on.
+        Game.Start(null, Game.DataPath);
+        Game.Do("wait 6");
+        Assert.True(MasterAudio.MixerMuted);
         Game.Do("click Setting.SoundON");
         Assert.Equal(0, Game.Saved<int>("AudioMutedByPlayer"));
         Assert.False(MasterAudio.MixerMuted);

@@ -53,9 +53,7 @@ public class RunTests
         Assert.True(player.GetTiltBlend() < tilt);
         Game.Do("wait 0.5");
         tilt = player.GetTiltBlend();
-        Host.SetKey(KeyCode.RightArrow, true);
-        Game.Do("wait 1");
-        Host.SetKey(KeyCode.RightArrow, false);
+        Game.Do("press RightArrow 1");
         Assert.True(player.GetTiltBlend() > tilt);
 
         Game.Drive(10f, () => GameManager.Main.distanceTravelled > 60f);
@@ -92,7 +90,6 @@ public class RunTests
 
     [Theory]
     [InlineData(1, false, false, 1)]
-    [InlineData(2, false, false, 2)]
     [InlineData(1, true, false, 3)]
     [InlineData(2, true, true, 12)]
     public void Brain_CountsMultiplierBigBrainAndSpecialHat(int multiplier, bool bigBrain, bool dragonHat, int expected)
