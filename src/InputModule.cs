@@ -55,8 +55,9 @@ public class InputModule : StandaloneInputModule {
     }
 
     public static void RegisterInputProcessor(IInputProcessor processor) {
-        // Duplicates are ignored whether the processor is already active or still pending.
-        if (inputProcessors.Contains(processor) || addedProcessors.Contains(processor)) {
+        // A pending removal is cancelled, so the processor stays active. Duplicates are ignored
+        // whether the processor is already active or still pending.
+        if (removedProcessors.Remove(processor) || inputProcessors.Contains(processor) || addedProcessors.Contains(processor)) {
             return;
         }
 

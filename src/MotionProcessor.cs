@@ -22,12 +22,13 @@ public class MotionProcessor : InputProcessor<MotionListener, MotionEvent> {
         Vector2 startingMoveLocation = point.GetValue<Vector2>(STATIONARY_START_POSITION);
         float startingMoveTime = point.GetValue<float>(STATIONARY_START_TIME);
         // Distance is measured in normalised units from the stationary anchor. A new point has no
-        // stored values, so the anchor defaults to the origin and the start time to zero.
+        // stored anchor yet, so it takes the moving branch, which anchors it where it lands.
+        bool isNewPoint = point.GetValue<object>(STATIONARY_START_TIME) == null;
         float distanceMoved = Vector2.Distance(startingMoveLocation, point.normalizedPosition);
         float timeSinceStart = Time.time - startingMoveTime;
         // The threshold is 0.5 normalised units, so a point whose frame-to-frame position barely
         // changes still counts as stationary.
-        if (distanceMoved < MOVEMENT_DISTANCE_THRESHOLD) {
+        if (!isNewPoint && distanceMoved < MOVEMENT_DISTANCE_THRESHOLD) {
             // Waits for the point to stay in place for a certain amount of time
             if (timeSinceStart > MOVEMENT_TIME_THRESHOLD) {
                 float startTime = point.GetValue<float>(STATIONARY_START_TIME);
@@ -43,6 +44,10 @@ public class MotionProcessor : InputProcessor<MotionListener, MotionEvent> {
             }
 
         } else {
+            if (isNewPoint) {
+                point.SetValue(MOVING_START_POSITION, point.normalizedPosition);
+                point.SetValue(MOVING_START_TIME, Time.time);
+            }
             float movingStartTime = point.GetValue<float>(MOVING_START_TIME);
             Vector2 startTime = point.GetValue<Vector2>(MOVING_START_POSITION);
             float distanceAlreadyMoved = point.GetValue<float>(DISTANCE_MOVED_KEY);

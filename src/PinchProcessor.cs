@@ -31,8 +31,9 @@ public class PinchProcessor : InputProcessor<PinchListener, PinchEvent> {
         currentPinchDistance = Vector2.Distance(point0.normalizedPosition, point1.normalizedPosition);
 
         PinchEvent evt = new PinchEvent();
-        // The last distance starts at zero and is not reset when a pinch ends, so the first event
-        // of a gesture can carry a delta as large as the whole gap.
+        // The delta is against last frame's gap of the same two points, so the first event of a
+        // gesture carries only that frame's change.
+        lastPinchDistance = Vector2.Distance(point0.previousPositions[0].normalizedPosition, point1.previousPositions[0].normalizedPosition);
         evt.delta = (currentPinchDistance - lastPinchDistance);
         evt.pinchGap = currentPinchDistance;
 

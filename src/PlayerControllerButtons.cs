@@ -63,7 +63,7 @@ public class PlayerControllerButtons : PlayerController {
           if (usePressure) {
             // The raw pressure is scaled, then clamped to 0 to 1 before and after the curve, so a
             // curve that goes past 1 still cannot make the push stronger than a full press.
-            pressureMultiplier = Mathf.Lerp(0, touch.maximumPossiblePressure, touch.pressure);
+            pressureMultiplier = touch.pressure / touch.maximumPossiblePressure;
             pressureMultiplier = Mathf.Clamp01(pressureMultiplier);
             pressureMultiplier = pressureCurve.Evaluate(pressureMultiplier);
             pressureMultiplier = Mathf.Clamp01(pressureMultiplier);

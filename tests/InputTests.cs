@@ -59,6 +59,9 @@ public class InputTests
             Game.Do("wait 0.1");
             Assert.Equal(new[] { "down True", "hover True", "tap True", "release" }, heard.Where(h => h != "moving" && h != "hover False"));
 
+            // Removed and added back before the next frame, the release processor stays registered.
+            InputModule.Release.RemoveListener(release);
+            InputModule.Release.AddListener(release);
             heard.Clear();
             for (int i = 0; i <= 10; i++)
             {
@@ -143,8 +146,31 @@ public class InputTests
             Frame(state, processor, Finger(0, 400f - step * i, 360f), Finger(1, 880f + step * i, 360f));
         }
         Assert.True(events.Count >= 3);
+        Assert.All(events, e => Assert.Equal(events.Last().delta, e.delta, 2));
         Assert.Equal(expected, events.Last().pinchDirection);
         Assert.Equal(expected == PinchDirection.Out, events.Last().pinchGap > events[events.Count - 2].pinchGap);
+    }
+
+    [Fact]
+    public void Motion_TimeInStateCountsFromWhenThePointLands()
+    {
+        Game.Fresh();
+        Host.Step(5f);
+        MotionProcessor processor = new MotionProcessor();
+        InputStateTouch state = new InputStateTouch();
+        List<MotionEvent> events = new List<MotionEvent>();
+        processor.AddListener(new MotionListener() { state = MotionState.Stationary | MotionState.Moving, delay = 0.2f, callback = events.Add });
+        // A finger resting at the corner, then one moving from its first frame: each is too short.
+        for (int i = 0; i < 6; i++)
+        {
+            Frame(state, processor, Finger(0, 0f, 0f));
+        }
+        Frame(state, processor);
+        for (int i = 0; i < 6; i++)
+        {
+            Frame(state, processor, Finger(1, 400f + 10f * i, 360f));
+        }
+        Assert.Empty(events);
     }
 
     [Theory]
