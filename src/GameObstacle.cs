@@ -30,7 +30,7 @@ public class GameObstacle : MonoBehaviour
 	{
         // Melon smashes are told apart by the effect prefab name, so renaming that prefab stops
         // the counting.
-        if (smashedParticleEffect != null && smashedParticleEffect.name == "Melon_Smash")
+        if (smashWithPogo && isDestructable && smashedParticleEffect != null && smashedParticleEffect.name == "Melon_Smash")
         {
             Debug.Log("SMASHED MELON");
 
@@ -162,7 +162,7 @@ public class GameObstacle : MonoBehaviour
 			MasterAudio.PlaySound3DAtTransform(smashAudio.name, transform, smashAudioVolume);
 		}
 
-		if(GetComponent<Rigidbody>().GetComponent<ConstantForce>())
+		if(GetComponent<ConstantForce>())
 		{
 			Destroy(gameObject.GetComponent<ConstantForce>());
 		}

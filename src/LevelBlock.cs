@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// A horizontal level segment whose transform position is its bottom-left corner; index is its slot
-/// in the panner's visited list.
+/// in the panner's visited list, below 0 for an unrecorded block left of the first.
 /// </summary>
 public class LevelBlock : MonoBehaviour {
 	[HideInInspector] public int index;

@@ -16,19 +16,23 @@ public class LevelChair : MonoBehaviour {
 	/// Boosts the player's jump force for one second each landing.
 	/// </summary>
 	void OnPlayerLandedOn (RaycastHit hit) {
+		StopCoroutine("AddMoreForeForPlayer");
 		StartCoroutine("AddMoreForeForPlayer");
 		MasterAudio.PlaySound3DAtTransform(schirSound.name, null);
 		GetComponent<Animation>().Play("LevelChair_Anim");
 	}
 
 	IEnumerator AddMoreForeForPlayer() {
-		// The saved value is restored after one second; a second landing within that second saves
-		// the boosted force, and that boosted value is what gets restored.
-		playerCurrentJumpForce = Player.Main.force;
+		// The saved value is restored one second after the last landing; a landing within that
+		// second restarts the wait and keeps the force saved before the boost.
+		if (playerCurrentJumpForce == 0) {
+			playerCurrentJumpForce = Player.Main.force;
+		}
 		Player.Main.force = playerCurrentJumpForce * playerJumpForceMultiplier;
 	
 		yield return new WaitForSeconds(1.0f);
 		Player.Main.force = playerCurrentJumpForce;
+		playerCurrentJumpForce = 0;
 		StopCoroutine("AddMoreForeForPlayer");
 	}
 }

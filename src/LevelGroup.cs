@@ -34,7 +34,7 @@ public class LevelGroup {
 	/// missing, the whole group falls back to unthemed.
 	/// </summary>
 	public void SetTheme(string theme, bool populate = true) {
-		LevelBlock blockTemplate = GetThemedBlockTemplate(blockPaths[0], theme);
+		LevelBlock blockTemplate = blockPaths.Count > 0 ? GetThemedBlockTemplate(blockPaths[0], theme) : null;
 		if(blockTemplate == null) {
 			theme = string.Empty;
 		}
@@ -97,6 +97,11 @@ public class LevelGroup {
 		// Randomize order
 		LevelBlock oldPrevTemplate = previousTemplate;
 		availableBlockTemplates.Clear();
+		// With nothing else to serve, the previous template comes again.
+		if (templates.Count == 0 && oldPrevTemplate != null) {
+			templates.Add(oldPrevTemplate);
+			oldPrevTemplate = null;
+		}
 		while (templates.Count > 0) {
 			int idx = UnityEngine.Random.Range(0, templates.Count);
 			LevelBlock value = templates[idx];

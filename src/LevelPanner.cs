@@ -56,13 +56,19 @@ public class LevelPanner : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Clears the shared checkpoint list and main-panner reference whenever any panner is
-	/// destroyed, not only the main one.
+	/// Takes this panner's checkpoints out of the shared list, and the main-panner reference if
+	/// it is this one.
 	/// </summary>
 	void OnDestroy() {
 		AllPanners.Remove(this);
-		AllCheckpoints.Clear();
-		MainPanner = null;
+		foreach (LevelBlock block in spawnedBlocks) {
+			foreach (Checkpoint cp in block.checkpoints) {
+				AllCheckpoints.Remove(cp);
+			}
+		}
+		if (MainPanner == this) {
+			MainPanner = null;
+		}
 	}
 
 	void Start() {
@@ -251,8 +257,8 @@ public class LevelPanner : MonoBehaviour {
 		}
 		else {
 			int spawnIndex = 0;
-			// Indices never go below 0 on the left.
-			if (spawnedBlocks.First != null && spawnedBlocks.First.Value.index > 0) spawnIndex = spawnedBlocks.First.Value.index-1;
+			// Blocks left of the first visited one are not recorded and get indices below 0.
+			if (spawnedBlocks.First != null) spawnIndex = spawnedBlocks.First.Value.index-1;
 			newBlock = SpawnBlock(blockTemplate, GetNextBlockPosition(location, blockTemplate), spawnIndex);
 			spawnedBlocks.AddFirst(newBlock);
 		}
@@ -293,7 +299,8 @@ public class LevelPanner : MonoBehaviour {
 			return Resources.Load<LevelBlock>(headstartPath);
 		}
 
-		if(location == BlockSpawnLocation.End && !AtEndOfSpawnedBlocks()) {
+		// Right of an unrecorded block below index -1 comes another unrecorded one.
+		if(location == BlockSpawnLocation.End && !AtEndOfSpawnedBlocks() && spawnedBlocks.Last.Value.index >= -1) {
 			DebugSpam("[LevelPanner] Not at end of block chain. Spawning next visited block");
 			return GetNextBlockTemplate();
 		}
@@ -304,12 +311,11 @@ public class LevelPanner : MonoBehaviour {
 
 		// Once per player, the main panner's second block is picked at random from blocks 52 to 57
 		if (spawnedBlocks.Count == 1 && !PlayerConfig.Get("SeenNewBlock", false) && isMainPanner) {
-			PlayerConfig.Set("SeenNewBlock", true);
-
 			const int firstIndex = 52;
 			const int lastIndex = 58;
 			int desiredIndex = Random.Range(firstIndex, lastIndex);
 			if (activeGroup.BlockCount > desiredIndex) {
+				PlayerConfig.Set("SeenNewBlock", true);
 				return activeGroup.GetBlock(desiredIndex);
 			}
 		}
@@ -392,13 +398,13 @@ public class LevelPanner : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Respawns every visible block from its recorded template at the same position, then destroys
-	/// the old ones. New checkpoints are added before the old ones are removed from AllCheckpoints.
+	/// Respawns every visible block from its recorded template (an unrecorded one from its own) at
+	/// the same position, then destroys the old ones. New checkpoints are added before the old ones are removed from AllCheckpoints.
 	/// </summary>
 	public void ResetCurrentBlocks() {
 		var newSpawnedBlocks = new LinkedList<LevelBlock>();
 		foreach (LevelBlock block in spawnedBlocks) {
-			LevelBlock newBlock = SpawnBlock(visitedBlocks[block.index], block.transform.position, block.index);
+			LevelBlock newBlock = SpawnBlock(block.index < 0 ? block.template : visitedBlocks[block.index], block.transform.position, block.index);
 			newSpawnedBlocks.AddLast(newBlock);
 			AllCheckpoints.AddRange(newBlock.checkpoints);
 		}

@@ -188,6 +188,10 @@ public class GameRuleTests
         group = Group("Headstart", "Base/Brains");
         group.SetTheme("Night");
         Assert.Same(Block("Base/Brains"), group.GetBlock(1));
+
+        group = Group();
+        group.Init("Night");
+        Assert.Null(group.GetRandomBlockTemplate());
     }
 
     [Fact]
@@ -208,6 +212,11 @@ public class GameRuleTests
             last = served[3];
         }
         Assert.Same(Block("Base/Flat"), Group("Base/Flat").GetRandomBlockTemplate());
+
+        // The only loadable block comes again once the refill has nothing else.
+        group = Group("Base/Flat", "Base/Missing");
+        group.GetRandomBlockTemplate();
+        Assert.Same(Block("Base/Flat"), group.GetRandomBlockTemplate());
     }
 
     [Fact]
@@ -215,6 +224,10 @@ public class GameRuleTests
     {
         Game.ToPlayScreen();
         LevelPanner panner = LevelPanner.MainPanner;
+        UnityEngine.Object.Destroy(LevelPanner.AllPanners.Single(p => p != panner).gameObject);
+        Game.Do("wait 0.1");
+        Assert.Same(panner, LevelPanner.MainPanner);
+        Assert.NotEmpty(LevelPanner.AllCheckpoints);
         Dictionary<int, LevelBlock> visited = panner.spawnedBlocks.ToDictionary(b => b.index, b => b.template);
         int spawned = 0;
         panner.onBlockSpawned += block =>
@@ -237,6 +250,10 @@ public class GameRuleTests
         spawned = 0;
         panner.Pan(-150f);
         Assert.Equal(0, panner.spawnedBlocks.First.Value.index);
+        // Past the first visited block, an unvisited one on the left gets an index of its own.
+        panner.Pan(-5f);
+        Assert.Equal(panner.spawnedBlocks.Count, panner.spawnedBlocks.Select(b => b.index).Distinct().Count());
+        panner.ResetCurrentBlocks();
         panner.Pan(150f);
         Assert.True(spawned > last);
         Assert.Equal(last, visited.Keys.Max());

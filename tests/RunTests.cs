@@ -215,6 +215,9 @@ public class RunTests
 
         block = Place("Chair", 5.5f);
         Game.WaitFor(() => Player.Main.force == 22.5f, 4f);
+        Game.Do("wait 0.5");
+        block.BroadcastMessage("OnPlayerLandedOn", new RaycastHit(), SendMessageOptions.DontRequireReceiver);
+        Assert.Equal(22.5f, Player.Main.force);
         Game.Do("wait 1.1");
         Assert.Equal(15f, Player.Main.force);
         Object.Destroy(block);
