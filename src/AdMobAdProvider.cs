@@ -207,10 +207,6 @@ public class AdMobAdProvider : AdProvider
     /// <param name="adRequestParams">The parameters of the request.</param>
     public override void HandleAdRequest(string requestToken, string adType, Dictionary<string, object> adRequestParams)
     {
-        // Stored before showing because the open, close and reward handlers read these fields when
-        // they fire.
-        currentRequestToken = requestToken;
-        currentRequestParams = adRequestParams;
         var success = false;
         var typeBoot = AdType.Boot.ToString();
         var typeInter = AdType.View.ToString();
@@ -219,10 +215,10 @@ public class AdMobAdProvider : AdProvider
         {
             if (interstitialAd != null && interstitialAd.IsLoaded())
             {
-                // These handlers are added on each show and capture no token, so they report
-                // against currentRequestToken at the moment they fire.
-                interstitialAd.OnAdOpening += (sender, args) => adDisplayedDelegate(currentRequestToken);
-                interstitialAd.OnAdClosed += (sender, args) => adClosedDelegate(currentRequestToken, false, null);
+                // These handlers are added on each show and capture this request's token, so a
+                // rewarded preload meanwhile cannot take over their reports.
+                interstitialAd.OnAdOpening += (sender, args) => adDisplayedDelegate(requestToken);
+                interstitialAd.OnAdClosed += (sender, args) => adClosedDelegate(requestToken, false, null);
                 interstitialAd.Show();
                 success = true;
             }
@@ -231,6 +227,10 @@ public class AdMobAdProvider : AdProvider
         {
             if (this.IsPreloaded(adType))
             {
+                // Stored before showing because the open, close and reward handlers read these
+                // fields when they fire.
+                currentRequestToken = requestToken;
+                currentRequestParams = adRequestParams;
                 // Cleared before showing so a reward from an earlier showing cannot carry into
                 // this close report.
                 rewardRecieved = false;
@@ -243,7 +243,7 @@ public class AdMobAdProvider : AdProvider
         // unavailable.
         if (!success)
         {
-            adUnavailableDelegate(currentRequestToken);
+            adUnavailableDelegate(requestToken);
         }
     }
 

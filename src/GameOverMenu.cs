@@ -81,7 +81,7 @@ public class GameOverMenu : UIMenu
         collectedText.text = GameManager.Main.NumBrainsCollectedThisRun.ToString();
 
         // Set the text for the promotional item
-        if (_promotionalItem == null)
+        if (_promotionalItem == null || !_promotionalItem.Locked)
         {
         	_promotionalItem = _unlockablesService.GetPromotionalItem();
         }

@@ -113,7 +113,7 @@ public class GoalManager
             { "CurrentScore", GameManager.Main.GetDistanceTravelledDisplay() },
             { "PassedGoal", GetCurrentGoal().targetScore },
             { "PassedGoalReward", GetCurrentGoal().reward },
-            { "NextGoal", GetCurrentGoal().targetScore + goalScoreIncrement },
+            { "NextGoal", (float)Mathf.RoundToInt((GetCurrentGoal().targetScoreRaw + goalScoreIncrement) * AppConfig.Get<float>("Gameplay.DistanceTravelledDisplayMultiplier", 1f)) },
             { "NextGoalReward", GetCurrentGoal().reward + goalRewardIncrement }
         };
         return goal;

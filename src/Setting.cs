@@ -30,6 +30,11 @@ public class Setting : MonoBehaviour
 		GooglePlayServiceOff();
 	}
 
+	private void OnDestroy()
+	{
+		PlayerConfig.LoadComplete -= this.ReloadSettings;
+	}
+
 	public void OpenEveryplayCommunity()
 	{
 	}

@@ -39,11 +39,12 @@ public class UnlockableItemDetailsPanel : MonoBehaviour
 
 				if (item.Id != "None")
 				{
-					// Worn accessories can be taken off, so the button stays usable; an active
+					// Worn accessories can be taken off, so the button is enabled; an active
 					// character or pogo cannot be deselected.
 					if (item is UnlockableAccessory) {
 						costText.text = "Remove";
 						btnBackgroundSprite.SetSprite("Greenbtn");
+						btn.enabled = true;
 					} else {
 						costText.text = "Active";
 						btn.enabled = false;

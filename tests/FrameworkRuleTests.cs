@@ -4,6 +4,7 @@ using Cydalor.Core;
 using Cydalor.Core.Async;
 using Cydalor.Core.Event;
 using Cydalor.Core.UI;
+using Cydalor.Core.Utility;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,12 @@ public class FrameworkRuleTests
 
     public class ProbeMenu : UIMenu
     {
+        public int Shown;
+
+        void OnMenuShow()
+        {
+            Shown++;
+        }
     }
 
     public class AbsentMenu : UIMenu
@@ -113,6 +120,31 @@ public class FrameworkRuleTests
         manager.ShowMenu<ProbeMenu>(() => calls.Add("shown"));
         manager.HideMenu<ProbeMenu>(() => calls.Add("hidden"));
         Assert.Equal(new[] { "shown", "opened", "shown again", "hidden", "closed", "shown", "hidden" }, calls);
+    }
+
+    [Fact]
+    public void UIMenu_StartingHiddenShowsOnFirstShow()
+    {
+        Game.Fresh();
+        ProbeMenu menu = new GameObject("Probe").AddComponent<ProbeMenu>();
+        Assert.False(menu.IsVisible());
+        menu.Show();
+        Assert.True(menu.IsVisible());
+        Assert.Equal(1, menu.Shown);
+    }
+
+    [Fact]
+    public void TweenTransition_StopCancelsTheRunningTween()
+    {
+        Game.Fresh();
+        GameObject panel = new GameObject("Panel");
+        TweenTransitionEffect effect = new TweenTransitionEffect() { tween = new Tween() { Duration = 1f, MovePosition = true, LocalPosition = new Vector3(10f, 0f, 0f) } };
+        effect.Play(panel, UITransitionDirection.In);
+        Host.Step(0.5f);
+        effect.Stop(panel);
+        Vector3 stopped = panel.transform.localPosition;
+        Host.Step(1f);
+        Assert.Equal(stopped, panel.transform.localPosition);
     }
 
     [Fact]

@@ -169,7 +169,7 @@ public static class Game
 
     public static bool Visible<T>() where T : UIMenu
     {
-        // A menu reads visible until the UIManager has started and hidden it.
+        // A menu is registered once the UIManager has started.
         T menu = UnityEngine.Object.FindObjectOfType<T>();
         try
         {

@@ -53,6 +53,7 @@ public class MenuTests
         Game.WaitFor(() => Game.Visible<StoreSelectMenu>(), 2f);
         Game.Do("click StoreSelectMenu.Back");
         Game.WaitFor(() => Game.Visible<GameOverMenu>(), 2f);
+        Assert.True(menu._promotionalItem.Locked);
 
         Game.Do("click GameOverMenu.Restart");
         Game.WaitFor(() => GameManager.Main.IsPlaying() && Player.Main != null, 6f);

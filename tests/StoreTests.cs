@@ -27,6 +27,8 @@ public class StoreTests
         UnlockableItemDetailsPanel details = players.GetComponentInChildren<UnlockableItemDetailsPanel>();
         Assert.Equal("Hubo", details.nameText.text);
         Assert.Equal("Active", details.costText.text);
+        details.DisplayItem(CoreContext.Instance.GetService<UnlockablesService>().GetUnlockables(UnlockableType.Accessory).First(u => u.Active));
+        Assert.True(details.btn.enabled);
         Assert.Equal("Swiped left: Gilda.", Game.Do("swipe left"));
         Assert.Equal("500", details.costText.text);
 

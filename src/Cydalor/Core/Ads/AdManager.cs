@@ -329,10 +329,13 @@ namespace Cydalor.Core.Ads
 			}
 
 			AdProvider provider = GetAdProvider(providerKey);
-			// This path returns without calling preloadFailed, so the caller hears nothing back.
 			if (provider == null)
 			{
 				Logger.Log("Cannot preload ad on provider " + providerKey + " because that provider is not registered.");
+				if (preloadFailed != null)
+				{
+					preloadFailed();
+				}
 				return;
 			}
 			

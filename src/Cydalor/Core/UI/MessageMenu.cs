@@ -38,7 +38,7 @@ namespace Cydalor.Core.UI
         {
             if (Input.GetKeyDown(KeyCode.Escape))
             {
-                if (button2.activeInHierarchy)
+                if (button2 != null && button2.activeInHierarchy)
                 {
                     Button2Click();
                 }

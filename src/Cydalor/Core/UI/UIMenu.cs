@@ -48,6 +48,12 @@ namespace Cydalor.Core.UI
         #endregion
 
         #region CoreBehavior Overrides
+        protected override void Awake()
+        {
+            base.Awake();
+            isVisible = startsVisible;
+        }
+
         protected override void Start()
         {
             base.Start();
@@ -192,11 +198,12 @@ namespace Cydalor.Core.UI
         }
 
         /// <summary>
-        /// The mirror of _Show, with input disabled for the whole hide animation.
+        /// The mirror of _Show, with input disabled for the whole hide animation. An instant hide
+        /// always runs, so a menu that starts hidden still reaches its hidden pose.
         /// </summary>
         private void _Hide(bool instant, System.Action completeCallback, object arguments)
         {
-            if (!isVisible)
+            if (!isVisible && !instant)
             {
                 if (completeCallback != null)
                 {

@@ -133,7 +133,9 @@ namespace Cydalor.Core.UI
         {
             if (tween != null && gameObject != null)
             {
-                tween.Play(gameObject).OnComplete(delegate() { mTweenHandles.Remove(gameObject.GetInstanceID()); });
+                var handle = tween.Play(gameObject);
+                mTweenHandles[gameObject.GetInstanceID()] = handle;
+                handle.OnComplete(delegate() { mTweenHandles.Remove(gameObject.GetInstanceID()); });
             }
         }
 
