@@ -50,7 +50,9 @@ public class CrashSettingsHingeJoint : CrashSettings {
 	public override void Apply()
 	{
 		// Spring and limits are assigned even when UseSpring or UseLimits are off.
+		hingeJoint.useSpring = UseSpring;
 		hingeJoint.spring = new JointSpring { spring = Spring, damper = Damper, targetPosition = TargetPosition };
+		hingeJoint.useLimits = UseLimits;
 		hingeJoint.limits = new JointLimits { min = Min,max = Max };
 		hingeJoint.breakForce = BreakForce;
 		hingeJoint.breakTorque = BreakTorque;

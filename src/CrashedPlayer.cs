@@ -15,6 +15,7 @@ public class CrashedPlayer : MonoBehaviour
     public PlayerHead playerHead;
 
     Dictionary<Joint, float> mBreakForces = new Dictionary<Joint, float>();
+    Dictionary<Joint, float> mBreakTorques = new Dictionary<Joint, float>();
 
     Vector3 spawnPosition;
 
@@ -62,10 +63,11 @@ public class CrashedPlayer : MonoBehaviour
         Joint[] joints = GetComponentsInChildren<Joint>();
 
         // Joints are made unbreakable while the crash impulse hits, so the ragdoll doesn't tear
-        // apart on the first frame; original break force is stored first.
+        // apart on the first frame; original break force and torque are stored first.
         foreach (Joint joint in joints)
         {
             mBreakForces[joint] = joint.breakForce;
+            mBreakTorques[joint] = joint.breakTorque;
             joint.breakForce = Mathf.Infinity;
             joint.breakTorque = Mathf.Infinity;
         }
@@ -91,8 +93,7 @@ public class CrashedPlayer : MonoBehaviour
         foreach (var joint in mBreakForces)
         {
             joint.Key.breakForce = joint.Value;
-            // Torque is restored from the stored break force too, since only the force was saved.
-            joint.Key.breakTorque = joint.Value;
+            joint.Key.breakTorque = mBreakTorques[joint.Key];
         }
     }
 

@@ -25,6 +25,8 @@ public class CrystalSpawnPoint : SpawnPoint
 		// to 100).
 		float randomDistanceBetweenLastSpawn = Random.Range(distanceBetweenSpawns.min, distanceBetweenSpawns.max);
 		float distanceTravelled = GameManager.Main.GetDistanceTravelledRaw();
+		// A new run or a move back starts behind the last spawn, so the gap counts from here.
+		lastSpawnDistance = Mathf.Min(lastSpawnDistance, distanceTravelled);
 
 		if(distanceTravelled - lastSpawnDistance >= randomDistanceBetweenLastSpawn)
 		{

@@ -458,10 +458,12 @@ public class Player : MonoBehaviour {
       crashSettings.Apply();
     }
 
-    if (reason == CrashReason.FallDownHole) {
-      playerHead.StartPlayingAnimationGroup(landInHoleHeadAnimations);
-    } else {
-      playerHead.StartPlayingAnimationGroup(crashHeadAnimations);
+    if (playerHead != null) {
+      if (reason == CrashReason.FallDownHole) {
+        playerHead.StartPlayingAnimationGroup(landInHoleHeadAnimations);
+      } else {
+        playerHead.StartPlayingAnimationGroup(crashHeadAnimations);
+      }
     }
 
     // Detach the Pogo

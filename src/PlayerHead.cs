@@ -54,6 +54,7 @@ public class PlayerHead : MonoBehaviour {
     }
 
     mSpriteAnimator.Stop();
+    StopCoroutine("PlayAnimation");
 
     mCurrentAnimGroup = animGroup;
     StartCoroutine("PlayAnimation", mCurrentAnimGroup.GetRandomAnimation());

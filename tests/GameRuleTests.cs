@@ -267,4 +267,15 @@ public class GameRuleTests
         Assert.Equal(360f - player.maxTilt / 2f, player.transform.rotation.eulerAngles.z, 1);
         Assert.True(player.playerHead.IsPlaying(player.overTiltHeadAnimations));
     }
+
+    [Fact]
+    public void Player_WithoutAHeadStillCrashesDropsThePogoAndTellsTheGame()
+    {
+        Game.ToRun();
+        Player player = Player.Main;
+        player.playerHead = null;
+        player.Crash(CrashReason.FallDownHole);
+        Assert.Null(player.pogoStick.transform.parent);
+        Assert.False(GameManager.Main.IsPlaying());
+    }
 }

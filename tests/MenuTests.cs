@@ -138,6 +138,16 @@ public class MenuTests
 
         Game.WaitFor(() => !Game.Visible<PowerUpMenu>(), 4f);
         Assert.True(Game.Visible<GameUIMenu>());
+
+        // The next run starts with none used, so two there leave the bar up.
+        service.AddPowerups(PowerupType.HighJump, 1);
+        service.AddPowerups(PowerupType.HeadStart, 1);
+        Game.Do("click GameUIMenu.PlayPause");
+        Game.Do("click PauseMenu.Restart");
+        Game.WaitFor(() => Game.Visible<PowerUpMenu>(), 6f);
+        Game.Do("click PowerUpMenu.UseHighJump");
+        Game.Do("click PowerUpMenu.UseHeadStart");
+        Assert.True(Game.Visible<PowerUpMenu>());
     }
 
     [Fact]

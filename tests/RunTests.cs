@@ -115,11 +115,13 @@ public class RunTests
         Game.Do("click PlayScreenMenu.StartGame");
         Game.WaitFor(() => Player.Main != null, 3f);
         Player player = Player.Main;
+        player.playerHead.GetComponent<CrashSettingsHingeJoint>().UseSpring = true;
         DriveToCrash();
 
         Assert.True(player.playerHead.IsPlaying(player.crashHeadAnimations) || player.playerHead.IsPlaying(player.landInHoleHeadAnimations));
         Assert.Equal(25, Game.Saved<int>("NumCrashes"));
         Assert.Contains("Crash1", GamesClient.UnlockedAchievements);
+        Assert.True(player.playerHead.GetComponent<HingeJoint>().useSpring);
         Assert.Contains("Analytics: event Crashed {Reason=", Game.Log.ToString());
         Game.WaitFor(() => Game.Visible<ContinueMenu>(), 4f);
         int score = GameManager.Main.GetDistanceTravelledDisplay();
@@ -191,6 +193,31 @@ public class RunTests
                 Game.WaitFor(() => GameManager.Main.IsPlaying() && Player.Main != null, 5f);
             }
         }
+    }
+
+    [Fact]
+    public void Crystals_ANewRunSpacesThemFromItsOwnStart()
+    {
+        Game.ToRun();
+        // The plain start group all the way, so the only crystals are the ones put down here.
+        LevelPanner.MainPanner.levelGroups[0].nextGroup = null;
+        Game.Drive(10f, () => Game.Visible<GameUIMenu>());
+        Game.Do("click GameUIMenu.PlayPause");
+        Player before = Player.Main;
+        before.onPlayerMovedDelegate(before, 150f);
+        GameObject block = Place("Crystals", -20f);
+        Game.Do("wait 0.1");
+        Object.Destroy(block);
+        Game.Do("click PauseMenu.Restart");
+        Game.WaitFor(() => GameManager.Main.IsPlaying() && Player.Main != null && Player.Main != before, 6f);
+
+        // In the new run a crystal comes a full gap on, well short of the last run's 150.
+        Place("Crystals", -20f);
+        Game.Do("wait 0.1");
+        Player.Main.onPlayerMovedDelegate(Player.Main, 110f);
+        Place("Crystals", -20f);
+        Game.Do("wait 0.1");
+        Assert.NotNull(GameObject.Find("Crystal(Clone)"));
     }
 
     /// <summary>

@@ -154,7 +154,9 @@ namespace UnityEngine
 
     public class HingeJoint : Joint
     {
+        public bool useSpring;
         public JointSpring spring;
+        public bool useLimits;
         public JointLimits limits;
         public JointMotor motor;
     }
