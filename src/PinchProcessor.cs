@@ -44,8 +44,6 @@ public class PinchProcessor : InputProcessor<PinchListener, PinchEvent> {
             evt.pinchDirection = PinchDirection.In;
         }
 
-        lastPinchDistance = currentPinchDistance;
-
         Dispatch(evt, null);
     }
 
