@@ -79,7 +79,7 @@ public class AdsTests
     }
 
     [Fact]
-    public void Job15_AdTester_PreloadShowAndUnavailableThroughAdMob()
+    public void AdTester_PreloadShowAndUnavailableThroughAdMob()
     {
         Game.ToPlayScreen();
         Game.Do("click TestAd.LoadScene");

@@ -56,7 +56,7 @@ public class AnalyticsTests
     }
 
     [Fact]
-    public void Job16_Analytics_EventsTimedEventsAndErrorsReachEveryProvider()
+    public void Analytics_EventsTimedEventsAndErrorsReachEveryProvider()
     {
         Game.ToPlayScreen(Game.Values("DisableTutorialText", true));
         RecordingProvider recording = new RecordingProvider();

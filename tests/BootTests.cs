@@ -10,7 +10,7 @@ using Xunit;
 public class BootTests
 {
     [Fact]
-    public void Job01_Boot_SplashServicesAdsAnalyticsAndBootCountThenMain()
+    public void Boot_SplashServicesAdsAnalyticsAndBootCountThenMain()
     {
         Game.Start();
         Game.Do("wait 1");
@@ -30,7 +30,7 @@ public class BootTests
     }
 
     [Fact]
-    public void Job01_Boot_FlowWokenOutsideBootReloadsBoot()
+    public void Boot_FlowWokenOutsideBootReloadsBoot()
     {
         Game.Fresh();
         Scenes.Register();
@@ -41,7 +41,7 @@ public class BootTests
     }
 
     [Fact]
-    public void Job02_PlayScreen_LoadingThenPlayMenuAfterOneAndAHalfSeconds()
+    public void PlayScreen_LoadingThenPlayMenuAfterOneAndAHalfSeconds()
     {
         Game.Start();
         Game.WaitFor(() => Application.loadedLevelName == "Main", 6f);

@@ -75,9 +75,9 @@ public static class Game
         PlayerConfig.Load();
         if (saved != null)
         {
-            foreach (KeyValuePair<string, object> value in saved)
+            foreach (KeyValuePair<string, object> pair in saved)
             {
-                PlayerConfig.Set(value.Key, value.Value);
+                PlayerConfig.Set(pair.Key, pair.Value);
             }
         }
 

@@ -23,13 +23,13 @@ public class InputTests
     static void Frame(InputState state, IInputProcessor processor, params Touch[] fingers)
     {
         Host.SetTouches(fingers);
-        Host.Step(1f / 60f);
+        Host.Step(Commands.FrameTime);
         state.ProcessInputState();
         processor.ProcessInput(state);
     }
 
     [Fact]
-    public void Job19_Gestures_InputModuleSendsTouchGesturesToTheObjectUnderThem()
+    public void Gestures_InputModuleSendsTouchGesturesToTheObjectUnderThem()
     {
         Game.ToPlayScreen();
         GameObject target = new GameObject("Target");
@@ -208,7 +208,7 @@ public class InputTests
         foreach (bool pressed in new[] { false, true, true, false })
         {
             Host.SetMouse(new Vector3(100f, 100f, 0f), pressed);
-            Host.Step(1f / 60f);
+            Host.Step(Commands.FrameTime);
             state.ProcessInputState();
             down.ProcessInput(state);
             release.ProcessInput(state);

@@ -22,7 +22,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job08_GameOver_ScoreBalanceBuyPromotedShareStoreRestart()
+    public void GameOver_ScoreBalanceBuyPromotedShareStoreRestart()
     {
         Game.ToRun(Game.Values("FreeLivesUsed", 15, "InventoryQuantitiesInitialized", true, "Crystals", 2000));
         Game.Drive(10f, () => GameManager.Main.distanceTravelled > 30f);
@@ -62,7 +62,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job09_Pause_ButtonAndEscapeResumeRestartMainMenuUnpaidPurchase()
+    public void Pause_ButtonAndEscapeResumeRestartMainMenuUnpaidPurchase()
     {
         Game.ToRun();
         Game.Drive(10f, () => Game.Visible<GameUIMenu>());
@@ -116,7 +116,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job10_Powerups_BarUsesStockNoneLeftOpensStoreBarHides()
+    public void Powerups_BarUsesStockNoneLeftOpensStoreBarHides()
     {
         Game.ToRun(Game.Values("Powerups-HighJump", 1, "Powerups-Multiplier", 2));
         PowerupService service = Cydalor.Core.CoreContext.Instance.GetService<PowerupService>();
@@ -152,7 +152,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job12_LevelUpReward_BoxRewardAdSecondRewardUseNowRatingPrompt()
+    public void LevelUpReward_BoxRewardAdSecondRewardUseNowRatingPrompt()
     {
         Game.ToRun(Game.Values("PlayerLevel-Brains", 24, "NumRewardsReceived", 1));
         Game.Drive(10f, () => Game.Saved<int>("PlayerLevel") == 1);
@@ -189,7 +189,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job13_Trial_PastTrialDistanceGetFullGameBuyKeepsTrialEndsRun()
+    public void Trial_PastTrialDistanceGetFullGameBuyKeepsTrialEndsRun()
     {
         Game.ToRun(Game.Values("Powerups-HeadStart", 1));
         Game.Do("click PowerUpMenu.UseHeadStart");
@@ -210,7 +210,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job14_Settings_SoundPersistedSignInOutServicesMenu()
+    public void Settings_SoundPersistedSignInOutServicesMenu()
     {
         Game.ToPlayScreen();
         Game.Do("click Setting.SoundOFF");
@@ -242,7 +242,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job17_GoalMenu_ShowCollectRatingPromptThenGameOverWithAdFirst()
+    public void GoalMenu_ShowCollectRatingPromptThenGameOverWithAdFirst()
     {
         Game.ToRun(Game.Values("AppBootCount", 2, "AdsEnabled", false));
         Player.Main.Crash(CrashReason.ForcedCrash);
@@ -270,7 +270,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job18_OvertiltWarning_MessageShownRuleCloseResumes()
+    public void OvertiltWarning_MessageShownRuleCloseResumes()
     {
         Game.ToRun();
         OvertiltWarningMenu menu = Game.Menu<OvertiltWarningMenu>();
@@ -291,7 +291,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void Job21_MessagesAndExit_EscapeAnswersMessagesAndAsksToExit()
+    public void MessagesAndExit_EscapeAnswersMessagesAndAsksToExit()
     {
         Game.ToPlayScreen();
         MessageMenu.Main.ShowMessage("Note", "One button");

@@ -18,7 +18,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job03_Tutorial_FirstRunShowsItThenOverlayThenOffForGood()
+    public void Tutorial_FirstRunShowsItThenOverlayThenOffForGood()
     {
         Game.ToPlayScreen();
         Game.Do("click PlayScreenMenu.StartGame");
@@ -38,7 +38,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job04_Run_LeanBounceDistanceBlocksCameraCheckpointsHead()
+    public void Run_LeanBounceDistanceBlocksCameraCheckpointsHead()
     {
         Game.ToRun();
         Player player = Player.Main;
@@ -76,7 +76,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job05_Brains_AddCrystalsUpdateHudAndLevelUp()
+    public void Brains_AddCrystalsUpdateHudAndLevelUp()
     {
         Game.ToRun(Game.Values("PlayerLevel-Brains", 23));
         Game.Drive(10f, () => Inventory.Crystals >= 3 && Game.Visible<GameUIMenu>());
@@ -107,7 +107,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job06_Crash_CountsReportsScoreShowsViewAdThenContinue()
+    public void Crash_CountsReportsScoreShowsViewAdThenContinue()
     {
         Game.ToPlayScreen(Game.Values("DisableTutorialText", true, "NumCrashes", 24, "PlayerLevel", 4));
         Game.Do("click Setting.SignIn");
@@ -134,7 +134,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job07_Continue_FreeThenCrystalsAtGrowingPriceThenBrainsStore()
+    public void Continue_FreeThenCrystalsAtGrowingPriceThenBrainsStore()
     {
         Game.ToRun();
         Game.Drive(10f, () => GameManager.Main.distanceTravelled > 30f);
@@ -230,7 +230,7 @@ public class RunTests
     }
 
     [Fact]
-    public void Job20_LevelObjects_MelonChairButtonsCrystalBombRagdoll()
+    public void LevelObjects_MelonChairButtonsCrystalBombRagdoll()
     {
         Game.ToRun(Game.Values("NumMelonsSmashed", 25));
         Game.Do("wait 1");

@@ -20,7 +20,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void Job11_Stores_BuyPlayerShortForPogoBrainsStoreAndBackCloseRestarts()
+    public void Stores_BuyPlayerShortForPogoBrainsStoreAndBackCloseRestarts()
     {
         ToStore("OpenPlayersMenu", "Crystals", 600);
         StorePlayersMenu players = Game.Menu<StorePlayersMenu>();
