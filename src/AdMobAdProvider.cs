@@ -132,14 +132,13 @@ public class AdMobAdProvider : AdProvider
 
     private void PreloadInterstitial(string preloadRequestToken, string adType, string typeBoot, string typeInter)
     {
-        string provStr = string.Empty;
-        provStr = "Android";
+        string platform = "Android";
 
         // Boot uses the "House" unit; View uses the "Interstitial" unit, e.g.
         // "Ads.AdMob.Android.House".
         var zoneStr = adType.Equals(typeBoot) ? "House" : "Interstitial";
 
-        var configKeyPath = string.Format("Ads.AdMob.{0}.{1}", provStr, zoneStr);
+        var configKeyPath = string.Format("Ads.AdMob.{0}.{1}", platform, zoneStr);
         var adUnitId = AppConfig.Get(configKeyPath, string.Empty);
 
         // A missing unit id is reported as unavailable instead of a preload failure.
@@ -163,10 +162,9 @@ public class AdMobAdProvider : AdProvider
 
     private void PreloadRewardedVideo(string preloadRequestToken, string adType)
     {
-        string provStr = string.Empty;
-        provStr = "Android";
+        string platform = "Android";
 
-        var configKeyPath = string.Format("Ads.AdMob.{0}.Rewarded", provStr);
+        var configKeyPath = string.Format("Ads.AdMob.{0}.Rewarded", platform);
         var adUnitId = AppConfig.Get(configKeyPath, string.Empty);
 
         if (string.IsNullOrEmpty(adUnitId))

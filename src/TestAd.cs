@@ -45,7 +45,7 @@ public class TestAd : MonoBehaviour {
 	public void PreloadInterstitial() {
 		
 		Log("Preloading: " + adType);
-		SingletonBehaviour<AdManager>.Main.PreloadAd(adType, () => {
+		AdManager.Main.PreloadAd(adType, () => {
 
 			Log("Preload complete");
 
@@ -58,7 +58,7 @@ public class TestAd : MonoBehaviour {
 
 	public void TestInterstitial() {
 		
-		SingletonBehaviour<AdManager>.Main.ShowAd(adType, () => {
+		AdManager.Main.ShowAd(adType, () => {
 			
 			Log("Ad displayed");
 

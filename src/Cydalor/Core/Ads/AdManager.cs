@@ -23,7 +23,7 @@ namespace Cydalor.Core.Ads
 		Dictionary<string, AdRequest> mAdRequests = new Dictionary<string, AdRequest>();
 		Dictionary<string, AdPreloadRequest> mAdPreloadRequests = new Dictionary<string, AdPreloadRequest>();
 		Dictionary<string, AdProvider> mAdProviders = new Dictionary<string, AdProvider>();
-		Dictionary<string, int> providerFailureCount = new Dictionary<string, int>();
+		Dictionary<string, int> adTypeFailureCount = new Dictionary<string, int>();
 		Async.ActionQueue mActionQueue = new Async.ActionQueue();
 		int providersSucceeded;
 		int providersFailed;
@@ -343,17 +343,17 @@ namespace Cydalor.Core.Ads
 			// dictionary in place when one is given.
 			requestParams = AddDefaultRequestParams(requestParams);
 			
-			AdPreloadRequest adRequest = new AdPreloadRequest();
+			AdPreloadRequest preloadRequest = new AdPreloadRequest();
 			// A fresh GUID per request keeps concurrent requests of the same type apart.
-			adRequest.preloadRequestToken = Guid.NewGuid().ToString();
-			adRequest.requestParams = requestParams;
-			adRequest.preloadComplete = preloadComplete;
-			adRequest.preloadFailed = preloadFailed;
+			preloadRequest.preloadRequestToken = Guid.NewGuid().ToString();
+			preloadRequest.requestParams = requestParams;
+			preloadRequest.preloadComplete = preloadComplete;
+			preloadRequest.preloadFailed = preloadFailed;
 			
 			// Stored before the provider is called so a synchronous result from the provider still
 			// finds its request.
-			mAdPreloadRequests[adRequest.preloadRequestToken] = adRequest;
-			provider.HandleAdPreloadRequest(adRequest.preloadRequestToken, adType, requestParams);
+			mAdPreloadRequests[preloadRequest.preloadRequestToken] = preloadRequest;
+			provider.HandleAdPreloadRequest(preloadRequest.preloadRequestToken, adType, requestParams);
 		}
 		
 		/// <summary>
@@ -501,13 +501,13 @@ namespace Cydalor.Core.Ads
 				// ignored.
 				RemoveAdRequest(request);
 				int count = 0;
-				if (providerFailureCount.ContainsKey(request.adType))
+				if (adTypeFailureCount.ContainsKey(request.adType))
 				{
-					// Counts are kept per ad type, not per provider, despite the field name.
-					count = (int)providerFailureCount[request.adType];
+					// Counts are kept per ad type, not per provider.
+					count = adTypeFailureCount[request.adType];
 				}
 				count++;
-				providerFailureCount[request.adType] = count;
+				adTypeFailureCount[request.adType] = count;
 			}
 			else
 			{
