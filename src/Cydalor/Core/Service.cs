@@ -20,7 +20,7 @@ namespace Cydalor.Core
             // The service object is named after its type and survives scene loads.
             GameObject serviceObj = new GameObject(typeof(T).ToString());
             DontDestroyOnLoad(serviceObj);
-            return serviceObj.AddComponent<T>() as T;
+            return serviceObj.AddComponent<T>();
         }
 
         /// <summary>

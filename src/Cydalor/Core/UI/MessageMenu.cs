@@ -95,7 +95,7 @@ namespace Cydalor.Core.UI
             {
                 if (button2 != null)
                 {
-                    button2.gameObject.SetActive(false);
+                    button2.SetActive(false);
                 }
 
                 EnterState("SingleButtonState");
@@ -104,7 +104,7 @@ namespace Cydalor.Core.UI
             {
                 if (button2 != null)
                 {
-                    button2.gameObject.SetActive(true);
+                    button2.SetActive(true);
                 }
 
                 EnterState("MultipleButtonState");

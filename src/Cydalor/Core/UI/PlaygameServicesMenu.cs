@@ -4,10 +4,6 @@ using Cydalor.Core.UI;
 namespace Cydalor.Core.UI {
 	public class PlaygameServicesMenu : UIMenu
 	{
-		public PlaygameServicesMenu()
-		{
-		}
-		
 		/// <summary>
 		/// Shows the menu when hidden and hides it when visible.
 		/// </summary>

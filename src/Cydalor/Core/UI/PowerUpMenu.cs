@@ -4,10 +4,6 @@ using Cydalor.Core.UI;
 namespace Cydalor.Core.UI {
 	public class PowerUpMenu : UIMenu
 	{
-		public PowerUpMenu()
-		{
-		}
-
 		private void OnMenuShow()
 		{
 			this.EnableTransforms(base.transform);
@@ -44,10 +40,10 @@ namespace Cydalor.Core.UI {
 		/// </summary>
 		private void EnableTransforms(Transform trans)
 		{
-			foreach (Transform transform in trans)
+			foreach (Transform child in trans)
 			{
-				transform.gameObject.SetActive(true);
-				this.EnableTransforms(transform);
+				child.gameObject.SetActive(true);
+				this.EnableTransforms(child);
 			}
 		}
 	}

@@ -78,8 +78,7 @@ namespace Cydalor.Core.UI
         public virtual void EnterState(string stateName, System.Action completeCallback)
         {
             CurrentState = stateName;
-            string animName = stateName;
-            animCoroutines.Add(StartCoroutine(AnimateMenu(AnimateDirection.None, animName, kEnterStateMessageName, kPostEnterStateMessageName, stateName, false, completeCallback)));
+            animCoroutines.Add(StartCoroutine(AnimateMenu(AnimateDirection.None, stateName, kEnterStateMessageName, kPostEnterStateMessageName, stateName, false, completeCallback)));
         }
 
         public virtual void ExitState(string stateName)
@@ -89,8 +88,7 @@ namespace Cydalor.Core.UI
 
         public virtual void ExitState(string stateName, System.Action completeCallback)
         {
-            string animName = stateName;
-            animCoroutines.Add(StartCoroutine(AnimateMenu(AnimateDirection.None, animName, kExitStateMessageName, kPostExitStateMessageName, stateName, false, completeCallback)));
+            animCoroutines.Add(StartCoroutine(AnimateMenu(AnimateDirection.None, stateName, kExitStateMessageName, kPostExitStateMessageName, stateName, false, completeCallback)));
         }
 
         /// <summary>
@@ -260,19 +258,19 @@ namespace Cydalor.Core.UI
             }
 
             // Find all the animations in our children
-            var evts = GetUITransitionsInChildren();
+            var childTransitions = GetUITransitionsInChildren();
 
             var coroutines = new List<Coroutine>();
 
-            foreach (var evt in evts)
+            foreach (var transition in childTransitions)
             {
                 if (instant)
                 {
-                    evt.PlayInstant(animationName);
+                    transition.PlayInstant(animationName);
                 }
                 else
                 {
-                    coroutines.Add(StartCoroutine(evt.PlayCoroutine(animationName)));
+                    coroutines.Add(StartCoroutine(transition.PlayCoroutine(animationName)));
                 }
             }
 
