@@ -16,7 +16,7 @@ public class CameraFollow : Cydalor.Core.CoreBehaviour
     public float smoothTime = 1f;
     public float maxSpeed = 5f;
 
-    private Vector3 screenStartPosition;
+    private Vector3 cameraStartPosition;
 
     private Player target;
 
@@ -43,7 +43,7 @@ public class CameraFollow : Cydalor.Core.CoreBehaviour
 
     protected override void Start()
     {
-        screenStartPosition = transform.position;
+        cameraStartPosition = transform.position;
     }
 
     protected override void OnEnable()
@@ -61,17 +61,17 @@ public class CameraFollow : Cydalor.Core.CoreBehaviour
         target = evt.player;
         // Following starts only after the first bounce, so a fresh spawn does not drag the camera.
         evt.player.onDespawnedDelegate += OnPlayerDespawned;
-        evt.player.onBouncedDelegate += OnLanded;
+        evt.player.onBouncedDelegate += OnBounced;
     }
 
     private void OnPlayerDespawned(Player player)
     {
         target = null;
         player.onDespawnedDelegate -= OnPlayerDespawned;
-        player.onBouncedDelegate -= OnLanded;
+        player.onBouncedDelegate -= OnBounced;
     }
 
-    private void OnLanded(Player player)
+    private void OnBounced(Player player)
     {
         followEnabled = true;
     }
@@ -84,10 +84,10 @@ public class CameraFollow : Cydalor.Core.CoreBehaviour
 
         // Offset so the target world Y ends up at the lower follow line rather than at the camera
         // centre.
-        var pannerOffset = transform.position.y - GetComponent<Camera>().ViewportToWorldPoint(new Vector3(0f, minScreenHeightBeforeFollow)).y;
+        var followLineOffset = transform.position.y - GetComponent<Camera>().ViewportToWorldPoint(new Vector3(0f, minScreenHeightBeforeFollow)).y;
 
         // checking of the position we're panning to is below the world start, and if so clamp to the world start
-        var clampedTargetYCoordinate = Mathf.Max(worldYCoordinate + pannerOffset, screenStartPosition.y);
+        var clampedTargetYCoordinate = Mathf.Max(worldYCoordinate + followLineOffset, cameraStartPosition.y);
         
         StartCoroutine(_Pan(clampedTargetYCoordinate - transform.position.y, panDuration));
     }
@@ -155,13 +155,13 @@ public class CameraFollow : Cydalor.Core.CoreBehaviour
         }
         else if (currentTargetPosition.y < cameraMinY)
         {
-            float worldYStart = screenStartPosition.y;
+            float worldYStart = cameraStartPosition.y;
             float cameraYChange = cameraMinY - currentTargetPosition.y;
 
             // Never moves below the starting camera height, which acts as the world floor.
             if ((transform.position.y - cameraYChange) < worldYStart)
             {
-                cameraTargetPosition = screenStartPosition;
+                cameraTargetPosition = cameraStartPosition;
             }
             else
             {

@@ -19,22 +19,20 @@ public class MotionProcessor : InputProcessor<MotionListener, MotionEvent> {
     private HashSet<MotionListener> stationaryHandledListeners = new HashSet<MotionListener>();
 
     protected override void ProcessPoint(MotionListener listener, InputPoint point) {
-        Vector2 startingMoveLocation = point.GetValue<Vector2>(STATIONARY_START_POSITION);
-        float startingMoveTime = point.GetValue<float>(STATIONARY_START_TIME);
+        Vector2 stationaryStartPosition = point.GetValue<Vector2>(STATIONARY_START_POSITION);
+        float stationaryStartTime = point.GetValue<float>(STATIONARY_START_TIME);
         // Distance is measured in normalised units from the stationary anchor. A new point has no
         // stored anchor yet, so it takes the moving branch, which anchors it where it lands.
         bool isNewPoint = point.GetValue<object>(STATIONARY_START_TIME) == null;
-        float distanceMoved = Vector2.Distance(startingMoveLocation, point.normalizedPosition);
-        float timeSinceStart = Time.time - startingMoveTime;
+        float distanceMoved = Vector2.Distance(stationaryStartPosition, point.normalizedPosition);
+        float timeSinceStart = Time.time - stationaryStartTime;
         // The threshold is 0.5 normalised units, so a point whose frame-to-frame position barely
         // changes still counts as stationary.
         if (!isNewPoint && distanceMoved < MOVEMENT_DISTANCE_THRESHOLD) {
             // Waits for the point to stay in place for a certain amount of time
             if (timeSinceStart > MOVEMENT_TIME_THRESHOLD) {
-                float startTime = point.GetValue<float>(STATIONARY_START_TIME);
-                Vector2 location = point.GetValue<Vector2>(STATIONARY_START_POSITION);
                 GameObject target = point.GetTopTarget();
-                TriggerEvent(target, point, MotionState.Stationary, startTime, location, Vector2.zero);
+                TriggerEvent(target, point, MotionState.Stationary, stationaryStartTime, stationaryStartPosition, Vector2.zero);
                 // Once the point settles, non-continuous movement listeners may fire again on the
                 // next move.
                 movementHandledListeners.Clear();
@@ -49,14 +47,14 @@ public class MotionProcessor : InputProcessor<MotionListener, MotionEvent> {
                 point.SetValue(MOVING_START_TIME, Time.time);
             }
             float movingStartTime = point.GetValue<float>(MOVING_START_TIME);
-            Vector2 startTime = point.GetValue<Vector2>(MOVING_START_POSITION);
+            Vector2 movingStartPosition = point.GetValue<Vector2>(MOVING_START_POSITION);
             float distanceAlreadyMoved = point.GetValue<float>(DISTANCE_MOVED_KEY);
             // A moving event needs more than two past positions so that the delta against the
             // newest previous position is meaningful.
             if (point.previousPositions.Count > 2) {
                 GameObject target = point.GetTopTarget();
                 Vector2 delta = point.normalizedPosition - point.previousPositions[0].normalizedPosition;
-                TriggerEvent(target, point, MotionState.Moving, movingStartTime, startTime, delta);
+                TriggerEvent(target, point, MotionState.Moving, movingStartTime, movingStartPosition, delta);
                 distanceAlreadyMoved += Vector2.Distance(point.normalizedPosition, point.previousPositions[0].normalizedPosition);
             }
 

@@ -28,7 +28,7 @@ public class PagedScrollArea : Cydalor.Core.CoreBehaviour
     /// </summary>
     private Queue<float> swipeVelocities;
     private static float kMinVelocity = 0.15f;
-    private static float kScrollSnapSpeed = 0.1f;
+    private static float kScrollSnapSecondsPerUnit = 0.1f;
 
     // Awake is called when the script instance is being loaded.
     protected override void Awake()
@@ -116,8 +116,8 @@ public class PagedScrollArea : Cydalor.Core.CoreBehaviour
         {
             index++;
             var itemPos = new UnityEngine.Vector3(item.transform.position.x, 0);
-            var newPos = new UnityEngine.Vector3(scrollArea.transform.position.x, 0);
-            float dist = UnityEngine.Vector3.Distance(itemPos, newPos);
+            var scrollAreaPos = new UnityEngine.Vector3(scrollArea.transform.position.x, 0);
+            float dist = UnityEngine.Vector3.Distance(itemPos, scrollAreaPos);
             if (dist < closestDistance)
             {
                 closestIndex = index;
@@ -127,14 +127,14 @@ public class PagedScrollArea : Cydalor.Core.CoreBehaviour
 
         // Duration scales with distance. For example, 3 units away gives 0.3 seconds, and an item
         // already aligned snaps instantly.
-        ScrollToItem(closestIndex, kScrollSnapSpeed * closestDistance);
+        ScrollToItem(closestIndex, kScrollSnapSecondsPerUnit * closestDistance);
     }
 
     /// <summary>
     /// The index is clamped to the valid range, then mapped to a scroll fraction. With 5 items,
     /// index 2 gives 2/4 = 0.5. With one item, the fraction is always 0.
     /// </summary>
-    public void ScrollToItem(int index, float speed = 1f)
+    public void ScrollToItem(int index, float duration = 1f)
     {
         if (index < 0)
         {
@@ -147,7 +147,7 @@ public class PagedScrollArea : Cydalor.Core.CoreBehaviour
         selectedIndex = index;
 
         var pct = Items.Count > 1 ? (float)index / ((float)Items.Count - 1) : 0f;
-        ScrollTo(pct, speed);
+        ScrollTo(pct, duration);
     }
 
     public void ScrollTo(float pct, float duration = 1f)

@@ -15,8 +15,8 @@ public class SwipeProcessor : InputProcessor<SwipeListener, SwipeEvent> {
     private Vector2 startPosition = Vector2.zero;
     private float startTime;
     private GameObject startObject;
-    private HashSet<SwipeListener> swipeListeners = new HashSet<SwipeListener>();
-    private HashSet<SwipeListener> swipeListenersRelease = new HashSet<SwipeListener>();
+    private HashSet<SwipeListener> handledListeners = new HashSet<SwipeListener>();
+    private HashSet<SwipeListener> handledListenersUntilRelease = new HashSet<SwipeListener>();
 
     private readonly SwipeDirection[] AngleToDirectionMap = {
         SwipeDirection.Up, 
@@ -112,9 +112,9 @@ public class SwipeProcessor : InputProcessor<SwipeListener, SwipeEvent> {
     private void EndSwipe(bool releasedFinger) {
         startObject = null;
         if (releasedFinger) {
-            swipeListenersRelease.Clear();
+            handledListenersUntilRelease.Clear();
         }
-        swipeListeners.Clear();
+        handledListeners.Clear();
     }
 
     private SwipeDirection GetSwipeDirection(Vector2 dir, out float deviation) {
@@ -138,11 +138,11 @@ public class SwipeProcessor : InputProcessor<SwipeListener, SwipeEvent> {
     /// swipe. With release required, it fires once per finger press.
     /// </summary>
     protected override bool DoesEventMatchListener(SwipeListener listener, SwipeEvent evt) {
-        if (swipeListeners.Contains(listener)) {
+        if (handledListeners.Contains(listener)) {
             return false;
         }
 
-        if (swipeListenersRelease.Contains(listener)) {
+        if (handledListenersUntilRelease.Contains(listener)) {
             return false;
         }
 
@@ -163,9 +163,9 @@ public class SwipeProcessor : InputProcessor<SwipeListener, SwipeEvent> {
         }
         
         if (listener.requireReleaseForNewSwipes) {
-            swipeListenersRelease.Add(listener);
+            handledListenersUntilRelease.Add(listener);
         } else {
-            swipeListeners.Add(listener);
+            handledListeners.Add(listener);
         }
         return true;
     }
