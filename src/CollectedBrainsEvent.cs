@@ -6,8 +6,4 @@ using UnityEngine;
 public class CollectedBrainsEvent : Cydalor.Core.Event.EventHelper<CollectedBrainsEvent>
 {
 	public int Amount;
-
-    public CollectedBrainsEvent()
-    {
-    }
 }

@@ -213,8 +213,8 @@ public class GameManager : CoreBehaviour
 	#endregion
 	
 	#region PauseGame On Focus.
-	void OnApplicationFocus(bool lostFocus) {
-		OnApplicationPause(lostFocus);
+	void OnApplicationFocus(bool hasFocus) {
+		OnApplicationPause(hasFocus);
 	}
 
 	/// <summary>
@@ -222,7 +222,7 @@ public class GameManager : CoreBehaviour
 	/// the pause check also runs on regaining focus. It pauses only a live run that is not already
 	/// paused or on the game over screen.
 	/// </summary>
-	void OnApplicationPause(bool lostFocus) {
+	void OnApplicationPause(bool pauseStatus) {
 		if (this.IsPlaying() && !this.IsPaused()
 			&& !UIManager.Main.GetMenu<GameOverMenu>().IsVisible())
 		{
@@ -280,13 +280,11 @@ public class GameManager : CoreBehaviour
 
                 // timesUsedPowerups: Used to keep track of how many powerups of any kind are used
                 timesUsedPowerups = PlayerConfig.Get<int>("TimesUsedPowerup",0);
-                int timesUsedPowerupsBefore = timesUsedPowerups+1;
-                PlayerConfig.Set("TimesUsedPowerup", timesUsedPowerupsBefore);
+                PlayerConfig.Set("TimesUsedPowerup", timesUsedPowerups+1);
 
                 // timesUsedMultiplierPowerup: Used to keep track of how many times multiplier used
                 timesUsedMultiplierPowerup = PlayerConfig.Get<int>("UsedMultiplier",0);
-                int numberOfMultiplierUsedBefore = timesUsedMultiplierPowerup+1;
-                PlayerConfig.Set("UsedMultiplier", numberOfMultiplierUsedBefore);
+                PlayerConfig.Set("UsedMultiplier", timesUsedMultiplierPowerup+1);
 
                 Analytics.Main.LogEvent("UsedPowerupMultiplier", Analytics.MakeParams("NumOfPlayAttempts", numOfPlayAttempts.ToString(), "TimesUsedPowerup", timesUsedPowerups.ToString(), "TimesUsedMultiplierPowerup", timesUsedMultiplierPowerup.ToString()));
             }
@@ -300,13 +298,11 @@ public class GameManager : CoreBehaviour
 
                 // timesUsedPowerups: Used to keep track of how many powerups of any kind are used
                 timesUsedPowerups = PlayerConfig.Get<int>("TimesUsedPowerup",0);
-                int timesUsedPowerupsBefore = timesUsedPowerups+1;
-                PlayerConfig.Set("TimesUsedPowerup", timesUsedPowerupsBefore);
+                PlayerConfig.Set("TimesUsedPowerup", timesUsedPowerups+1);
 
                 // timesUsedHighJumpPowerup: Used to keep track of how many times High Jump Powerup used
                 timesUsedHighJumpPowerup = PlayerConfig.Get<int>("UsedHighJump",0);
-                int numberOfHighJumpUsedBefore = timesUsedHighJumpPowerup+1;
-                PlayerConfig.Set("UsedHighJump", numberOfHighJumpUsedBefore);
+                PlayerConfig.Set("UsedHighJump", timesUsedHighJumpPowerup+1);
 
                 Analytics.Main.LogEvent("UsedPowerupHighJump", Analytics.MakeParams("NumOfPlayAttempts", numOfPlayAttempts.ToString(), "TimesUsedPowerup", timesUsedPowerups.ToString(), "TimesUsedHighJumpPowerup", timesUsedHighJumpPowerup.ToString()));
             }
@@ -317,13 +313,11 @@ public class GameManager : CoreBehaviour
 
                 // timesUsedPowerups: Used to keep track of how many powerups of any kind are used
                 timesUsedPowerups = PlayerConfig.Get<int>("TimesUsedPowerup",0);
-                int timesUsedPowerupsBefore = timesUsedPowerups+1;
-                PlayerConfig.Set("TimesUsedPowerup", timesUsedPowerupsBefore);
+                PlayerConfig.Set("TimesUsedPowerup", timesUsedPowerups+1);
 
                 // timesUsedHeadStartPowerup: Used to keep track of how many times Head Start Powerup used
                 timesUsedHeadStartPowerup = PlayerConfig.Get<int>("UsedHeadStart",0);
-                int numberOfHeadStartUsedBefore = timesUsedHeadStartPowerup+1;
-                PlayerConfig.Set("UsedHeadStart", numberOfHeadStartUsedBefore);
+                PlayerConfig.Set("UsedHeadStart", timesUsedHeadStartPowerup+1);
 
                 Analytics.Main.LogEvent("UsedPowerupHeadStart", Analytics.MakeParams("NumOfPlayAttempts", numOfPlayAttempts.ToString(), "TimesUsedPowerup", timesUsedPowerups.ToString(), "TimesUsedHeadStartPowerup", timesUsedHeadStartPowerup.ToString()));
             }
@@ -808,7 +802,6 @@ public class GameManager : CoreBehaviour
         
         // A level up this run is shown as a reward screen first. If the player watched the reward
         // ad, the level is incremented once more and the reward screen is shown a second time.
-        bool rewarded = this.didLevelUp;
         if (this.didLevelUp)
         {
             this.didLevelUp = false;
@@ -1152,8 +1145,7 @@ public class GameManager : CoreBehaviour
         this._isPlaying = true;
 
         numOfPlayAttempts = PlayerConfig.Get<int>("SessionFromBeginningToCrash", 0);
-        int numOfPlayAttemptsLast = numOfPlayAttempts+1;
-        PlayerConfig.Set("SessionFromBeginningToCrash", numOfPlayAttemptsLast);
+        PlayerConfig.Set("SessionFromBeginningToCrash", numOfPlayAttempts+1);
 
         Analytics.Main.StartTimedEvent("FromStartToCrashSession",
             Analytics.MakeParams(

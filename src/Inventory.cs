@@ -8,10 +8,6 @@ public class Inventory
     {
     };
 
-    public Inventory()
-    {
-    }
-
     /// <summary>
     /// The crystal seed runs once per install, guarded by a saved flag; lives reset to the
     /// configured count on every call.
