@@ -48,15 +48,15 @@ public class CheckpointManager : Cydalor.Core.CoreBehaviour
         // The respawn point is snapped to the ground beneath the spawn position.
         Player.GetGroundPosition(lastCheckpoint, ref lastCheckpoint);
 
-        foreach (Checkpoint a in LevelPanner.AllCheckpoints)
+        foreach (Checkpoint checkpoint in LevelPanner.AllCheckpoints)
         {
-            if ((Player.Main != null) && (a.passed == false))
+            if ((Player.Main != null) && (checkpoint.passed == false))
             {
                 // Checkpoints already behind the spawn point are marked passed silently, with no
                 // indicator and no event.
-                if (evt.player.transform.position.x >= (a.transform.position.x - kCheckpointBuffer))
+                if (evt.player.transform.position.x >= (checkpoint.transform.position.x - kCheckpointBuffer))
                 {
-                    a.passed = true;
+                    checkpoint.passed = true;
                 }
             }
         }
@@ -91,24 +91,24 @@ public class CheckpointManager : Cydalor.Core.CoreBehaviour
 
         if (updateCheckpoints)
         {
-            foreach (Checkpoint a in LevelPanner.AllCheckpoints)
+            foreach (Checkpoint checkpoint in LevelPanner.AllCheckpoints)
             {
-                if ((Player.Main != null) && (a.passed == false))
+                if ((Player.Main != null) && (checkpoint.passed == false))
                 {
-                    if (Player.Main.transform.position.x > (a.transform.position.x - kCheckpointBuffer))
+                    if (Player.Main.transform.position.x > (checkpoint.transform.position.x - kCheckpointBuffer))
                     {
                         // Only checkpoints at or ahead of the current one count, so the respawn
                         // point never moves backwards.
-                        if (a.transform.position.x >= lastCheckpoint.x)
+                        if (checkpoint.transform.position.x >= lastCheckpoint.x)
                         {
-                            a.passed = true;
-                            lastCheckpoint = a.transform.position;
+                            checkpoint.passed = true;
+                            lastCheckpoint = checkpoint.transform.position;
                             // The ray starts 10 units above the checkpoint so the ground beneath
                             // it is found even if the marker sits low.
                             Player.GetGroundPosition(lastCheckpoint + Vector3.up * 10f, ref lastCheckpoint);
 
-                            SetIndicator(a);
-                            onCheckpointPassedDelegate(a);
+                            SetIndicator(checkpoint);
+                            onCheckpointPassedDelegate(checkpoint);
                         }
                     }
                 }

@@ -17,7 +17,7 @@ public class CrashedPlayer : MonoBehaviour
     Dictionary<Joint, float> mBreakForces = new Dictionary<Joint, float>();
     Dictionary<Joint, float> mBreakTorques = new Dictionary<Joint, float>();
 
-    Vector3 spawnPosition;
+    Vector3 crashedPosition;
 
     void Awake()
     {
@@ -53,7 +53,7 @@ public class CrashedPlayer : MonoBehaviour
 
         var velocity = player.GetVelocity();
         // Stored so the crash position can be queried later.
-        spawnPosition = player.transform.position;
+        crashedPosition = player.transform.position;
 
         pogo.pogoBody.GetComponent<Rigidbody>().AddForce(velocity, ForceMode.Impulse);
 
@@ -90,15 +90,15 @@ public class CrashedPlayer : MonoBehaviour
         // After 0.1 s the stored values are restored.
         yield return new WaitForSeconds(0.1f);
 
-        foreach (var joint in mBreakForces)
+        foreach (var entry in mBreakForces)
         {
-            joint.Key.breakForce = joint.Value;
-            joint.Key.breakTorque = mBreakTorques[joint.Key];
+            entry.Key.breakForce = entry.Value;
+            entry.Key.breakTorque = mBreakTorques[entry.Key];
         }
     }
 
     public Vector3 GetCrashedPosition()
     {
-        return spawnPosition;
+        return crashedPosition;
     }
 }

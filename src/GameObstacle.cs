@@ -44,22 +44,22 @@ public class GameObstacle : MonoBehaviour
             // Counts above 25 and above 100; the achievement is logged again on each later smash.
             if (numMelonsSmashed > 25)
             {
-                SingletonBehaviour<SocialGameServices>.Main.LogAchievement("SmashMelon1");
+                SocialGameServices.Main.LogAchievement("SmashMelon1");
             }
 
             if (numMelonsSmashed > 100)
             {
-                SingletonBehaviour<SocialGameServices>.Main.LogAchievement("SmashMelon2");
+                SocialGameServices.Main.LogAchievement("SmashMelon2");
             }
         }
 
 		if(pogoTriggerParticleEffect)
 		{
-			GameObject newYeahBlock = (GameObject) Instantiate(pogoTriggerParticleEffect, hit.point, transform.rotation);
-			newYeahBlock.transform.parent = transform.parent;
+			GameObject newPogoTriggerParticleEffect = (GameObject) Instantiate(pogoTriggerParticleEffect, hit.point, transform.rotation);
+			newPogoTriggerParticleEffect.transform.parent = transform.parent;
 			
 			float destroyTime = pogoTriggerParticleEffect.GetComponent<ParticleSystem>().startLifetime;
-			Destroy(newYeahBlock, destroyTime);
+			Destroy(newPogoTriggerParticleEffect, destroyTime);
 		}
 
 		if(soundToPlayOnPogoTrigger)
@@ -69,8 +69,8 @@ public class GameObstacle : MonoBehaviour
 		
 		if(smashWithPogo && smashedParticleEffect && isDestructable)
 		{
-			GameObject melonSmash = (GameObject) Instantiate(smashedParticleEffect, transform.position, transform.rotation);
-			melonSmash.transform.parent = transform.parent;
+			GameObject newSmashedParticleEffect = (GameObject) Instantiate(smashedParticleEffect, transform.position, transform.rotation);
+			newSmashedParticleEffect.transform.parent = transform.parent;
 			
 			float destroyTime = smashedParticleEffect.GetComponent<ParticleSystem>().startLifetime;
 			
@@ -79,7 +79,7 @@ public class GameObstacle : MonoBehaviour
 			gameObject.GetComponent<Collider>().enabled = false;
 			gameObject.GetComponent<Renderer>().enabled = false;
 			Destroy(gameObject, destroyTime);
-			Destroy(melonSmash, destroyTime);
+			Destroy(newSmashedParticleEffect, destroyTime);
 			
 			if(smashAudio)
 			{
@@ -114,15 +114,15 @@ public class GameObstacle : MonoBehaviour
 			// Breaks only when the impact speed exceeds destructableForce (default 20).
 			if (collision.relativeVelocity.magnitude > destructableForce)
 			{
-				GameObject newProjectile = (GameObject) Instantiate(smashedParticleEffect, transform.position, transform.rotation);
-				newProjectile.transform.parent = transform.parent;
+				GameObject newSmashedParticleEffect = (GameObject) Instantiate(smashedParticleEffect, transform.position, transform.rotation);
+				newSmashedParticleEffect.transform.parent = transform.parent;
 				
 				float destroyTime = smashedParticleEffect.GetComponent<ParticleSystem>().startLifetime;
 				
 				gameObject.GetComponent<Collider>().enabled = false;
 				gameObject.GetComponent<Renderer>().enabled = false;
 				Destroy(gameObject, destroyTime);
-				Destroy(newProjectile, destroyTime);
+				Destroy(newSmashedParticleEffect, destroyTime);
 				
 				if(smashAudio)
 				{
@@ -142,14 +142,14 @@ public class GameObstacle : MonoBehaviour
 
 		if(smashedParticleEffect != null)
 		{
-			GameObject newProjectile = (GameObject) Instantiate(smashedParticleEffect, transform.position, transform.rotation);
-			newProjectile.transform.parent = transform.parent;
+			GameObject newSmashedParticleEffect = (GameObject) Instantiate(smashedParticleEffect, transform.position, transform.rotation);
+			newSmashedParticleEffect.transform.parent = transform.parent;
 			
 			float destroyTime = smashedParticleEffect.GetComponent<ParticleSystem>().startLifetime;
 			
 			gameObject.GetComponent<Collider>().enabled = false;
 			gameObject.GetComponent<Renderer>().enabled = false;
-			Destroy(newProjectile, destroyTime);
+			Destroy(newSmashedParticleEffect, destroyTime);
 			Destroy(gameObject, destroyTime);
 		}
 		else

@@ -16,11 +16,11 @@ public class LevelBlock : MonoBehaviour {
 			if (BuildConfig.DebugDrawEnabled) {
 			Vector3 anchor = GetWorldBounds().center;
 			string text = template.name+" - ["+index+"]";
-			Vector3 offset = Camera.main.WorldToScreenPoint(anchor + Vector3.forward);
-			DebugDraw.DrawText(text, offset, new Vector2(150, 50), Color.grey, 9, TextAnchor.LowerLeft, 1.0f);
-			offset.y += 1;
-			offset.x += 1;
-			DebugDraw.DrawText(text, offset, new Vector2(150, 50), Color.red, 9, TextAnchor.LowerLeft, 1.0f);
+			Vector3 screenPosition = Camera.main.WorldToScreenPoint(anchor + Vector3.forward);
+			DebugDraw.DrawText(text, screenPosition, new Vector2(150, 50), Color.grey, 9, TextAnchor.LowerLeft, 1.0f);
+			screenPosition.y += 1;
+			screenPosition.x += 1;
+			DebugDraw.DrawText(text, screenPosition, new Vector2(150, 50), Color.red, 9, TextAnchor.LowerLeft, 1.0f);
 			}
 		}
 	}

@@ -159,10 +159,10 @@ public class LevelPanner : MonoBehaviour {
 	/// most one block per side; a pan of 25 runs as 10, 10, 5.
 	/// </summary>
 	public void Pan(float distance) {
-		float abs = Mathf.Abs(distance);
-		while(abs > 0) {
-			float amount = Mathf.Min(abs, maxPanAmount);
-			abs -= amount;
+		float remainingDistance = Mathf.Abs(distance);
+		while(remainingDistance > 0) {
+			float amount = Mathf.Min(remainingDistance, maxPanAmount);
+			remainingDistance -= amount;
 			_Pan(amount * Mathf.Sign(distance));
 		}
 	}
@@ -312,8 +312,8 @@ public class LevelPanner : MonoBehaviour {
 		// Once per player, the main panner's second block is picked at random from blocks 52 to 57
 		if (spawnedBlocks.Count == 1 && !PlayerConfig.Get("SeenNewBlock", false) && isMainPanner) {
 			const int firstIndex = 52;
-			const int lastIndex = 58;
-			int desiredIndex = Random.Range(firstIndex, lastIndex);
+			const int endIndex = 58;
+			int desiredIndex = Random.Range(firstIndex, endIndex);
 			if (activeGroup.BlockCount > desiredIndex) {
 				PlayerConfig.Set("SeenNewBlock", true);
 				return activeGroup.GetBlock(desiredIndex);
@@ -419,7 +419,7 @@ public class LevelPanner : MonoBehaviour {
 	}
 
 	public LevelBlock SpawnBlock(LevelBlock template, Vector3 position, int index) {
-		GameObject spawnedObj = (GameObject) Instantiate(template.gameObject, position, Quaternion.identity) as GameObject;
+		GameObject spawnedObj = (GameObject) Instantiate(template.gameObject, position, Quaternion.identity);
 		// Parented so panning and removal move and destroy the block with this panner.
 		spawnedObj.transform.parent = transform;
 

@@ -170,9 +170,9 @@ public class Player : MonoBehaviour {
     // Hooks every child body carrying a collision notifier, so a hard hit on any limb or on the
     // pogo can crash the player.
     foreach (Rigidbody body in bodies) {
-      PlayerSubobjectCollisionNotifier col = body.gameObject.GetComponent<PlayerSubobjectCollisionNotifier>();
-      if (col != null) {
-        col.onObstacleCollisionDelegate += OnCollidedWithObstacle;
+      PlayerSubobjectCollisionNotifier notifier = body.gameObject.GetComponent<PlayerSubobjectCollisionNotifier>();
+      if (notifier != null) {
+        notifier.onObstacleCollisionDelegate += OnCollidedWithObstacle;
       }
     }
 
@@ -287,29 +287,29 @@ public class Player : MonoBehaviour {
   /// Reports horizontal movement through onPlayerMovedDelegate and does not move this transform. It
   /// returns true only when a wall is hit within this frame's step.
   /// </summary>
-  public bool Move(float distance) {
-    if (distance == 0f) {
+  public bool Move(float speed) {
+    if (speed == 0f) {
       return false;
     }
       
     Vector3 castDirection = Vector3.right;
-    if (distance < 0f) {
+    if (speed < 0f) {
       castDirection = Vector3.left;
     }
 
     if (BuildConfig.DebugDrawEnabled) {
-      DebugDraw.DrawLine(transform.position, transform.position + castDirection * Mathf.Abs(distance) * Time.deltaTime - Vector3.forward * 2f, Color.black, 1f);
+      DebugDraw.DrawLine(transform.position, transform.position + castDirection * Mathf.Abs(speed) * Time.deltaTime - Vector3.forward * 2f, Color.black, 1f);
     }
 
-    // With distance 10 at 60 fps, the ray reaches about 0.167 units ahead.
-    float castDistance = Mathf.Abs(distance) * Time.deltaTime;
+    // With speed 10 at 60 fps, the ray reaches about 0.167 units ahead.
+    float castDistance = Mathf.Abs(speed) * Time.deltaTime;
     if (castDistance <= 0) {
       return false;
     }
 
     RaycastHit hit = new RaycastHit();
     if (Physics.Raycast(transform.position, castDirection, out hit, castDistance, raycastLayerMask)) {
-      if (distance < 0) {
+      if (speed < 0) {
         // On a hit, only the distance up to the wall is reported, so movement stops at the
         // obstacle.
         onPlayerMovedDelegate(this, -hit.distance);
@@ -320,7 +320,7 @@ public class Player : MonoBehaviour {
       return true;
     }
 
-    onPlayerMovedDelegate(this, distance * Time.deltaTime);
+    onPlayerMovedDelegate(this, speed * Time.deltaTime);
     return false;
   }
 
@@ -479,7 +479,7 @@ public class Player : MonoBehaviour {
   }
 
   public Direction GetDirection() {
-    return velocity.y < 0 ? Direction.Down : Direction.Up;;
+    return velocity.y < 0 ? Direction.Down : Direction.Up;
   }
 
   public float GetSpeed() {
@@ -565,7 +565,7 @@ public class Player : MonoBehaviour {
       deltaTilt += 1f;
     }
       
-    float t = Mathf.Lerp(0, 360, deltaTilt);
+    float angle = Mathf.Lerp(0, 360, deltaTilt);
 
     // Default the rotation point is the player, but it can be overriden, useful for Thriller jump head turning animation.
     Vector3 rotationPoint = transform.position;
@@ -573,7 +573,7 @@ public class Player : MonoBehaviour {
       rotationPoint = centerOfRotation.position;
     }
 
-    this.transform.RotateAround(rotationPoint, Vector3.back, t);
+    this.transform.RotateAround(rotationPoint, Vector3.back, angle);
   }
     
   private void OnBounced() {
@@ -612,10 +612,10 @@ public class Player : MonoBehaviour {
       return;
     }
 
-    float currentTilt = GetTilt();
+    float tilt = GetTilt();
     // The tilt is normalized so that 0 to 0.5 covers one direction, and the part above 0.5 is
     // mirrored so it reads as negative and flips the direction of acceleration.
-    float normalizeAmount = currentTilt / 0.5f;
+    float normalizeAmount = tilt / 0.5f;
     float frontBackMultiplier = 1f;
     if (normalizeAmount > 1f) {
       normalizeAmount = (1f - (normalizeAmount - 1f)) * -1f;
@@ -629,8 +629,8 @@ public class Player : MonoBehaviour {
       
     tiltVelocity += accelForThisFrame * frontBackMultiplier * Time.deltaTime;
       
-    currentTilt += (tiltVelocity * Time.deltaTime);
-    SetTilt(currentTilt);
+    tilt += (tiltVelocity * Time.deltaTime);
+    SetTilt(tilt);
   }
     
   private void OnCollidedWithObstacle(Collision collision) {
