@@ -25,9 +25,6 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 	private EventHandle<ScrollPageSelectedItemEvent> selectedHandle;
 	private EventHandle<ScrollPageDeselectedItemEvent> deselectedHandle;
 	protected object pageArgs;
-	protected BaseUnlockablesStoreMenu()
-	{
-	}
 
 	protected override void Start()
 	{
@@ -38,9 +35,9 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 		// Tiles are built once in Start, in service order; Init's scroll index depends on that
 		// order.
 		List<IUnlockable> unlockables = unlockablesService.GetUnlockables(GetUnlockableType());		
-		foreach (IUnlockable current in unlockables)
+		foreach (IUnlockable unlockable in unlockables)
 		{
-			this.playerScrollList.AddItem(this.CreatePlayerStoreTile(current));
+			this.playerScrollList.AddItem(this.CreatePlayerStoreTile(unlockable));
 		}
 	}
 
@@ -121,15 +118,15 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 
 		IUnlockable activeItem = this.GetCurrentlyActiveItem();
 		int selectedItemIndex = 0;
-		int num = 0;
-		foreach (tk2dUILayout tk2dUILayout in this.playerScrollList.Items)
+		int index = 0;
+		foreach (tk2dUILayout layout in this.playerScrollList.Items)
 		{
-			StoreItemTile component = tk2dUILayout.GetComponent<StoreItemTile>();
-			if (activeItem != null && component.unlockable.Id.Equals(activeItem.Id))
+			StoreItemTile tile = layout.GetComponent<StoreItemTile>();
+			if (activeItem != null && tile.unlockable.Id.Equals(activeItem.Id))
 			{
-				selectedItemIndex = num;
+				selectedItemIndex = index;
 			}
-			num++;
+			index++;
 		}
 		if (this.playerScrollList.Items.Count > selectedItemIndex)
 		{
@@ -141,8 +138,8 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 
 	private void OnSelected(ScrollPageSelectedItemEvent evt)
 	{
-		StoreItemTile component = evt.item.GetComponent<StoreItemTile>();
-		this.SelectItem(component.unlockable);
+		StoreItemTile tile = evt.item.GetComponent<StoreItemTile>();
+		this.SelectItem(tile.unlockable);
 	}
 
 	protected void SelectItem(IUnlockable item)
@@ -177,12 +174,12 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 			{
 				if (this.selectedItem is UnlockablePogo)
 				{
-					SingletonBehaviour<SocialGameServices>.Main.LogAchievement("BuyAPogo");
+					SocialGameServices.Main.LogAchievement("BuyAPogo");
 				}
 
 				if (this.selectedItem is UnlockablePlayer)
 				{
-					SingletonBehaviour<SocialGameServices>.Main.LogAchievement("BuyAZombie");
+					SocialGameServices.Main.LogAchievement("BuyAZombie");
 				}
 
 				if (this.selectedItem is UnlockableAccessory)
@@ -195,7 +192,7 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 					// onward.
 					if (numAccessoriesBought >= 10)
 					{
-						SingletonBehaviour<SocialGameServices>.Main.LogAchievement("BuyAccessories");
+						SocialGameServices.Main.LogAchievement("BuyAccessories");
 					}
 				}
 
@@ -209,7 +206,7 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 
 				if (numSpent > 10000)
 				{
-					SingletonBehaviour<SocialGameServices>.Main.LogAchievement("SpendCoins");
+					SocialGameServices.Main.LogAchievement("SpendCoins");
 				}
 
 				// sub crystals
@@ -220,7 +217,7 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 				this.unlockablesService.SavePlayerDefinition(this.GetPlayerDefinition());
 				this.itemPanel.DisplayItem(selectedItem);
 				this.balanceText.text = Inventory.Crystals.ToString();
-				SingletonBehaviour<Analytics>.Main.LogEvent("PurchasedOtherItem", Analytics.MakeParams(new string[]
+				Analytics.Main.LogEvent("PurchasedOtherItem", Analytics.MakeParams(new string[]
 				{
 					"ItemName",selectedItem.Id
 				}));
@@ -300,10 +297,10 @@ public abstract class BaseUnlockablesStoreMenu : UIMenu
 
 	public tk2dUILayout CreatePlayerStoreTile(IUnlockable item)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(this.storeItemPrefab) as GameObject;
-		StoreItemTile component = gameObject.GetComponent<StoreItemTile>();
-		component.Init(item);
-		component.transform.position = Vector3.zero;
-		return component.GetComponent<tk2dUILayout>();
+		GameObject tileObject = UnityEngine.Object.Instantiate(this.storeItemPrefab) as GameObject;
+		StoreItemTile tile = tileObject.GetComponent<StoreItemTile>();
+		tile.Init(item);
+		tile.transform.position = Vector3.zero;
+		return tile.GetComponent<tk2dUILayout>();
 	}
 }

@@ -153,7 +153,7 @@ public class GameOverMenu : UIMenu
 	public void SetCurrentScoreText() 
 	{
 		// Set current score in game over
-		int distanceTravelled = (int)GameManager.Main.GetDistanceTravelledDisplay();
+		int distanceTravelled = GameManager.Main.GetDistanceTravelledDisplay();
 		currentScoreValue.text = distanceTravelled.ToString();
 
         scoreBest.text = GameManager.Main.GetBestScore().ToString();

@@ -143,7 +143,7 @@ public class GameUIMenu : UIMenu
 
     private void PlayerMoved(Player player, float dist)
     {
-        int distanceTravelled = (int)GameManager.Main.GetDistanceTravelledDisplay();
+        int distanceTravelled = GameManager.Main.GetDistanceTravelledDisplay();
         distanceTravelledText.text = distanceTravelled.ToString();
     }
 }

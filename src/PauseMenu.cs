@@ -3,9 +3,6 @@ using Cydalor.Core.UI;
 
 public class PauseMenu : UIMenu
 {
-	public PauseMenu()
-	{
-	}
 	protected override void Start()
 	{
 		base.Start();
@@ -86,22 +83,20 @@ public class PauseMenu : UIMenu
 
 	private void Purchase(tk2dUIItem uiItem)
 	{
-		StoreItem componentInChildren = uiItem.GetComponent<StoreItem>();
-		if (componentInChildren)
+		StoreItem storeItem = uiItem.GetComponent<StoreItem>();
+		if (storeItem)
 		{
 			// On success the pause menu closes and play resumes; a failed purchase shows a
 			// configured title and message, falling back to "Purchase Failed" for both.
-			SingletonBehaviour<PurchaseManager>.Main.Purchase(componentInChildren.purchaseID, delegate(PurchaseItem item)
+			PurchaseManager.Main.Purchase(storeItem.purchaseID, delegate(PurchaseItem item)
 			{
 				this.Close();
 			}, delegate(PurchaseItem item)
 			{
 			}, delegate(PurchaseItem item, string errorMessage)
 			{
-				string key = "Store.PurchaseFailedMessageTitle";
-				string title = AppConfig.Get<string>(key, "Purchase Failed");
-				key = "Store.GenericPurchaseErrorMessage";
-				string message = AppConfig.Get<string>(key, "Purchase Failed");
+				string title = AppConfig.Get<string>("Store.PurchaseFailedMessageTitle", "Purchase Failed");
+				string message = AppConfig.Get<string>("Store.GenericPurchaseErrorMessage", "Purchase Failed");
 				MessageMenu.Main.ShowMessage(title, message);
 			});
 		}

@@ -12,9 +12,6 @@ public class PlayScreenMenu : UIMenu
 	/// start the game or open the store twice.
 	/// </summary>
 	private bool blockButtons;
-	public PlayScreenMenu()
-	{
-	}
 
 	public void OnMenuShow()
 	{
@@ -29,10 +26,9 @@ public class PlayScreenMenu : UIMenu
 		}
 		// The first-launch event is logged only while the stored flag is still 0; it is set to 1
 		// on every start afterwards.
-		int playerConfig = PlayerConfig.Get<int>("HavePlayedBefore", 0);
-		if (playerConfig == 0)
+		if (PlayerConfig.Get<int>("HavePlayedBefore", 0) == 0)
 		{
-			SingletonBehaviour<Analytics>.Main.LogEvent("GameFirstLaunch");
+			Analytics.Main.LogEvent("GameFirstLaunch");
 		}
 		PlayerConfig.Set<int>("HavePlayedBefore", 1);
 		this.blockButtons = true;
@@ -87,11 +83,11 @@ public class PlayScreenMenu : UIMenu
 		}		
 	}
 
-	private void OnAlertButtonClicked(string msg)
+	private void OnAlertButtonClicked(string buttonText)
 	{
 		EtceteraAndroidManager.alertButtonClickedEvent -= this.OnAlertButtonClicked;
 		// Only the "Ok" button text quits; any other reply just removes the handler.
-		if (msg == "Ok")
+		if (buttonText == "Ok")
 		{
 			Application.Quit();
 		}

@@ -30,9 +30,6 @@ public class RewardMenu : UIMenu
 	private PowerupService powerupService;	
 	private const float kIconBuffer = 0.0f;	
 	private PlayerReward unlockedReward;
-	public RewardMenu()
-	{
-	}
 
 	protected override void Start()
 	{
@@ -50,7 +47,7 @@ public class RewardMenu : UIMenu
 		// The reward ad is preloaded on show so it can be offered as soon as the reward closes.
 		if (!this.WatchedRewardAd)
 		{
-			SingletonBehaviour<AdManager>.Main.PreloadAd(AdType.Reward);
+			AdManager.Main.PreloadAd(AdType.Reward);
 		}
 	}
 
@@ -100,8 +97,7 @@ public class RewardMenu : UIMenu
 	{
 		// The ad screen appears only if no ad has been watched, one is preloaded, and the platform
 		// is iPhone, Android or a desktop editor; otherwise the menu closes directly.
-		bool flag = !this.WatchedRewardAd && SingletonBehaviour<AdManager>.Main.IsPreloaded(AdType.Reward) && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.Android);
-		if (flag)
+		if (!this.WatchedRewardAd && AdManager.Main.IsPreloaded(AdType.Reward) && (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.Android))
 		{
 			this.EnterState("RewardAdState");
 			return;
@@ -140,14 +136,14 @@ public class RewardMenu : UIMenu
 				MessageMenu.Main.HideMessage();
 			}, null);
 		};
-		if (!SingletonBehaviour<AdManager>.Main.IsPreloaded(AdType.Reward))
+		if (!AdManager.Main.IsPreloaded(AdType.Reward))
 		{
 			adUnavailable();
 			return;
 		}
 		// The loading screen is shown right after the request and hidden when the ad finishes or
 		// proves unavailable.
-		SingletonBehaviour<AdManager>.Main.ShowAd(AdType.Reward, null, delegate(bool adRewarded, Dictionary<string, object> rewardParams)
+		AdManager.Main.ShowAd(AdType.Reward, null, delegate(bool adRewarded, Dictionary<string, object> rewardParams)
 		{
 			UIManager.Main.HideMenu<LoadingMenu>();
 			// Records whether the ad paid out; a skipped ad leaves this false, so the ad can be
@@ -172,7 +168,7 @@ public class RewardMenu : UIMenu
 		this.unlockedReward = reward;
 		// Shows how many brains the next level needs, e.g. 250 shows as "250".
 		int brainsRequired = playerLevelService.GetNextLevelRequirements().BrainsRequired;
-		nextRewardPrice.text = Mathf.RoundToInt(brainsRequired).ToString();
+		nextRewardPrice.text = brainsRequired.ToString();
 		string text = string.Empty;
 		if (reward.type == PlayerReward.RewardType.Item)
 		{
@@ -197,8 +193,7 @@ public class RewardMenu : UIMenu
 		{
 			text = AppConfig.Get<string>("Gameplay.PowerupsRewardLabel", "{amount} {name} Powerups");
 			text = text.Replace("{amount}", reward.amount.ToString());
-			string key = text;
-			text = key.Replace("{name}", reward.unlockable.Name);
+			text = text.Replace("{name}", reward.unlockable.Name);
 			rewardSprite.SetSprite(reward.unlockable.SpriteName);
 			// Powerup rewards must carry an UnlockablePowerup; any other unlockable type makes
 			// this cast throw.

@@ -7,10 +7,6 @@ public class Setting : MonoBehaviour
 	public tk2dSprite soundButton;
 	public tk2dSprite googlePlayServiceBTN;
 
-	public Setting()
-	{
-	}
-
 	/// <summary>
 	/// The button states follow the saved sound choice and whether social services are already
 	/// available at startup.
@@ -22,7 +18,7 @@ public class Setting : MonoBehaviour
 		{
 			SoundOFF();
 		}
-		if (SingletonBehaviour<SocialGameServices>.Main.IsAvailable())
+		if (SocialGameServices.Main.IsAvailable())
 		{
 			GooglePlayServiceOn();
 			return;
@@ -44,8 +40,7 @@ public class Setting : MonoBehaviour
 		// Each handler swaps the sprite and points the button's press message at the opposite
 		// handler, so one button toggles the setting.
 		this.soundButton.spriteId = 101;
-		tk2dUIItem component = this.soundButton.GetComponent<tk2dUIItem>();
-		component.SendMessageOnDownMethodName = "SoundOFF";
+		this.soundButton.GetComponent<tk2dUIItem>().SendMessageOnDownMethodName = "SoundOFF";
 		PlayerConfig.Set<int>("AudioMutedByPlayer", 0);
 		GameManager.Main.Unmute();
 	}
@@ -53,8 +48,7 @@ public class Setting : MonoBehaviour
 	public void SoundOFF()
 	{
 		this.soundButton.spriteId = 46;
-		tk2dUIItem component = this.soundButton.GetComponent<tk2dUIItem>();
-		component.SendMessageOnDownMethodName = "SoundON";
+		this.soundButton.GetComponent<tk2dUIItem>().SendMessageOnDownMethodName = "SoundON";
 		GameManager.Main.Mute();
 		PlayerConfig.Set<int>("AudioMutedByPlayer", 1);
 	}
@@ -62,22 +56,20 @@ public class Setting : MonoBehaviour
 	public void GooglePlayServiceOn()
 	{
 		this.googlePlayServiceBTN.spriteId = 394;
-		tk2dUIItem component = this.googlePlayServiceBTN.GetComponentInParent<tk2dUIItem>();
-		component.SendMessageOnDownMethodName = "SignOut";
+		this.googlePlayServiceBTN.GetComponentInParent<tk2dUIItem>().SendMessageOnDownMethodName = "SignOut";
 		Logger.Log("Play Services ON");
 	}
 
 	public void GooglePlayServiceOff()
 	{
 		this.googlePlayServiceBTN.spriteId = 395;
-		tk2dUIItem component = this.googlePlayServiceBTN.GetComponentInParent<tk2dUIItem>();
-		component.SendMessageOnDownMethodName = "SignIn";
+		this.googlePlayServiceBTN.GetComponentInParent<tk2dUIItem>().SendMessageOnDownMethodName = "SignIn";
 		Logger.Log("Play Services OFF");
 	}
 
 	private void SignIn()
 	{
-		SingletonBehaviour<SocialGameServices>.Main.SignIn(delegate(bool status)
+		SocialGameServices.Main.SignIn(delegate(bool status)
 		{
 			Debug.Log("SIGN IN COMPLETE: " + status);
 			if (status)
@@ -92,7 +84,7 @@ public class Setting : MonoBehaviour
 
 	private void SignOut()
 	{
-		SingletonBehaviour<SocialGameServices>.Main.SignOut(delegate
+		SocialGameServices.Main.SignOut(delegate
 		{
 			this.GooglePlayServiceOff();
 			PlayerConfig.Load();
@@ -108,22 +100,22 @@ public class Setting : MonoBehaviour
 	{
 		// Without a configured leaderboard ID nothing happens; otherwise the player is signed in
 		// first if needed and the board opens only after a successful sign-in.
-		string value = AppConfig.Get<string>("App.MainLeaderboardIDAndroid", null);
-		if (value != null)
+		string leaderboardId = AppConfig.Get<string>("App.MainLeaderboardIDAndroid", null);
+		if (leaderboardId != null)
 		{
-			if (!SingletonBehaviour<SocialGameServices>.Main.IsAvailable())
+			if (!SocialGameServices.Main.IsAvailable())
 			{
-				SingletonBehaviour<SocialGameServices>.Main.SignIn(delegate(bool status)
+				SocialGameServices.Main.SignIn(delegate(bool status)
 				{
 					if (status)
 					{
 						this.GooglePlayServiceOn();
-						SingletonBehaviour<SocialGameServices>.Main.ShowLeaderboard(value);
+						SocialGameServices.Main.ShowLeaderboard(leaderboardId);
 					}
 				}, false);
 				return;
 			}
-			SingletonBehaviour<SocialGameServices>.Main.ShowLeaderboard(value);
+			SocialGameServices.Main.ShowLeaderboard(leaderboardId);
 		}
 	}
 
@@ -131,19 +123,19 @@ public class Setting : MonoBehaviour
 	{
 		// Achievements follow the same rule: sign in first if needed, and show them only if
 		// sign-in succeeds.
-		if (!SingletonBehaviour<SocialGameServices>.Main.IsAvailable())
+		if (!SocialGameServices.Main.IsAvailable())
 		{
-			SingletonBehaviour<SocialGameServices>.Main.SignIn(delegate(bool status)
+			SocialGameServices.Main.SignIn(delegate(bool status)
 			{
 				if (status)
 				{
 					this.GooglePlayServiceOn();
-					SingletonBehaviour<SocialGameServices>.Main.ShowAchievements();
+					SocialGameServices.Main.ShowAchievements();
 				}
 			}, false);
 			return;
 		}
-		SingletonBehaviour<SocialGameServices>.Main.ShowAchievements();
+		SocialGameServices.Main.ShowAchievements();
 	}
 
 	public void RestorePurchases()

@@ -47,20 +47,20 @@ public class StoreBrainsMenu : UIMenu
 		// if you press the close button, but rather, send you to another menu, or reload the level so you can set off down the level again
 		if (args != null) {
 			// Args must be a string-keyed dictionary when not null, or this cast throws.
-			Dictionary<string, object> args1 = (Dictionary<string, object>)args;
-			if (args1.ContainsKey("CloseScreen"))
-				closeScreen = (Type)args1["CloseScreen"];
+			Dictionary<string, object> argsDictionary = (Dictionary<string, object>)args;
+			if (argsDictionary.ContainsKey("CloseScreen"))
+				closeScreen = (Type)argsDictionary["CloseScreen"];
 			
-			if (args1.ContainsKey("BackScreen"))
-				backScreen = (Type)args1["BackScreen"];
+			if (argsDictionary.ContainsKey("BackScreen"))
+				backScreen = (Type)argsDictionary["BackScreen"];
 			
-			if (args1.ContainsKey("PageArgs"))
-				pageArgs = args1["PageArgs"];
+			if (argsDictionary.ContainsKey("PageArgs"))
+				pageArgs = argsDictionary["PageArgs"];
 			else
 				pageArgs = null;
 			
-			if (args1.ContainsKey("CloseCallback"))
-				closeCallback = (Action)args1["CloseCallback"];
+			if (argsDictionary.ContainsKey("CloseCallback"))
+				closeCallback = (Action)argsDictionary["CloseCallback"];
 			
 		}
 		
@@ -74,9 +74,9 @@ public class StoreBrainsMenu : UIMenu
 		// Hides ad-related objects when ads were already turned off before the menu opened;
 		// OnAdsDisabled handles a change while it is open.
 		if (!PlayerConfig.Get("AdsEnabled", true)) {
-			foreach (GameObject obj in this.disabledWhenRemovingAds)
+			foreach (GameObject adObject in this.disabledWhenRemovingAds)
 			{
-				obj.SetActive(false);
+				adObject.SetActive(false);
 			}
 		}
 	}
@@ -119,9 +119,9 @@ public class StoreBrainsMenu : UIMenu
 	
 	private void OnAdsDisabled(AdsDisabledEvent evt)
 	{
-		foreach (GameObject obj in this.disabledWhenRemovingAds)
+		foreach (GameObject adObject in this.disabledWhenRemovingAds)
 		{
-			obj.SetActive(false);
+			adObject.SetActive(false);
 		}
 	}
 	

@@ -62,7 +62,7 @@ public class UnlockablePlayer : Unlockable
 	{
 		// Active when it matches the saved character id; with none saved, the item with Id "Hubo"
 		// counts as active.
-		get { return PlayerConfig.Get<string>("PlayerDef-PlayerId", "Hubo").Equals(Id); }
+		get { return PlayerConfig.Get<string>("PlayerDef-PlayerId", UnlockablesService.defaultPlayer).Equals(Id); }
 		set { /* no op */}
 	}
 
@@ -82,7 +82,7 @@ public class UnlockablePogo : Unlockable
 	public override bool Active
 	{
 		// With no saved pogo, the item with Id "DefaultPogo" counts as active.
-		get { return PlayerConfig.Get<string>("PlayerDef-PogoId", "DefaultPogo").Equals(Id); }
+		get { return PlayerConfig.Get<string>("PlayerDef-PogoId", UnlockablesService.defaultPogo).Equals(Id); }
 		set { /* no op */}
 	}
 }

@@ -18,10 +18,6 @@ public class UnlockablesService : Service<UnlockablesService>
 
 	private Dictionary<UnlockableType, List<IUnlockable>> _unlockables = new Dictionary<UnlockableType, List<IUnlockable>>();
 
-	public UnlockablesService ()
-	{
-	}
-
 	// Player Definition
 
 	public PlayerDefinition GetPlayerDefinition() {
